@@ -1301,7 +1301,7 @@ namespace IS.DaldeNia.DAL.GISGMP
             charge.BillSupplierOrgInfoAccountBankBIK = BIK;
             charge.BillSupplierOrgInfoAccountBankName = Bank;
             charge.BillSupplierOrgInfoAccountAccount = Account;
-            charge.BillSupplierOrgInfoCorrespondentAccountBank = CorrespondentAccount;
+            charge.BillSupplierOrgInfoAccountBankCorrespondentBankAccount = CorrespondentAccount;
 
             charge.IsAutoRpgu = true;
             charge.Inspectorate_Id = inspectorate.Id;

@@ -28,17 +28,17 @@ namespace IS.DaldeNia.DAL.GISGMP.TaltatorOrderServiceReference {
         
         /// <remarks/>
         public TaltatorOrderServiceClient(string endpointConfigurationName) : 
-                base(endpointConfigurationName) {
+                base(new System.ServiceModel.BasicHttpBinding(), new System.ServiceModel.EndpointAddress("http://localhost/")) {
         }
         
         /// <remarks/>
         public TaltatorOrderServiceClient(string endpointConfigurationName, string remoteAddress) : 
-                base(endpointConfigurationName, remoteAddress) {
+                base(new System.ServiceModel.BasicHttpBinding(), new System.ServiceModel.EndpointAddress(remoteAddress)) {
         }
         
         /// <remarks/>
         public TaltatorOrderServiceClient(string endpointConfigurationName, System.ServiceModel.EndpointAddress remoteAddress) : 
-                base(endpointConfigurationName, remoteAddress) {
+                base(new System.ServiceModel.BasicHttpBinding(), remoteAddress) {
         }
         
         /// <remarks/>

@@ -1,0 +1,10 @@
+namespace IS.DaldeNia.Core.Data
+{
+    /// <summary>
+    /// A row of a summary report: per inspectorate the count and sum.
+    /// </summary>
+    public class GISGMPObjectSummaryReportView
+    {
+        public string InspectorateName { get; set; }
+    }
+}

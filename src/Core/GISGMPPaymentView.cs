@@ -1,0 +1,15 @@
+namespace IS.DaldeNia.Core.Data
+{
+    /// <summary>
+    /// A row of vwGISGMPPayment.
+    /// </summary>
+    public class GISGMPPaymentView
+    {
+        public long Id { get; set; }
+        public string PaymentTypePayerIdentifier { get; set; }
+        public string PaymentTypeSupplierBillID { get; set; }
+        public long? Person_Id { get; set; }
+        public bool? IsExistPaymentDocument { get; set; }
+        public bool? IsChecked { get; set; }
+    }
+}

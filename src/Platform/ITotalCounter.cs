@@ -1,0 +1,7 @@
+namespace IS.DaldeNia.Platform.DAL.Common
+{
+    public interface ITotalCounter
+    {
+        int Count { get; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace IS.DaldeNia.Platform.Core.Data.Consts
+{
+    public static class NotificationTypeConst
+    {
+        public const long NotificationInformation = 1;
+    }
+}

@@ -1,0 +1,10 @@
+namespace IS.DaldeNia.Platform.Core.Data.Infrastructure.ParamQuery
+{
+    /// <summary>
+    /// The value a list is filtered by.
+    /// </summary>
+    public class SearchItem
+    {
+        public string Value { get; set; }
+    }
+}
