@@ -8,6 +8,7 @@ namespace IS.DaldeNia.Core.Data
         public long Id { get; set; }
         public string BillSupplierBillID { get; set; }
         public string UnifiedPayerIdentifier { get; set; }
+        public string QuittanceStatusText { get; set; }
         public bool? IsChecked { get; set; }
     }
 }

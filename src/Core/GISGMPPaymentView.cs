@@ -9,6 +9,8 @@ namespace IS.DaldeNia.Core.Data
         public string PaymentTypePayerIdentifier { get; set; }
         public string PaymentTypeSupplierBillID { get; set; }
         public long? Person_Id { get; set; }
+        public int? QuittanceBillStatus { get; set; }
+        public bool? IsWaitingForSmevAnswer { get; set; }
         public bool? IsExistPaymentDocument { get; set; }
         public bool? IsChecked { get; set; }
     }
