@@ -1,3 +1,5 @@
+using System;
+
 namespace IS.DaldeNia.Core.Data
 {
     /// <summary>
@@ -9,6 +11,10 @@ namespace IS.DaldeNia.Core.Data
         public string PaymentTypePayerIdentifier { get; set; }
         public string PaymentTypeSupplierBillID { get; set; }
         public long? Person_Id { get; set; }
+        public long? PersonNumber { get; set; }
+        public string PaymentTypePaymentIdentificationDataTypeSystemIdentifier { get; set; }
+        public DateTime? PaymentTypePaymentDate { get; set; }
+        public decimal? PaymentTypeAmountText { get; set; }
         public int? QuittanceBillStatus { get; set; }
         public bool? IsWaitingForSmevAnswer { get; set; }
         public bool? IsExistPaymentDocument { get; set; }

@@ -469,6 +469,31 @@ CREATE VIEW vwEPGUStatement AS
 SELECT PguId, Charges, RequestId, CustomClaimNumber, NotFromPortal, TypePGU, Inspectorate, ServiceCode
 FROM EPGUCarRegistrationStatementSet;
 GO
+CREATE VIEW vwGISGMPCharge AS
+SELECT c.Id, c.BillSupplierBillID, c.ChangeStatus, c.ChangeDate, c.IsSended, c.PackageId, c.PackageDate, c.Person_Id, c.PguId, c.Operation_Id, c.BillBillDate, c.BillBillFor, c.BillTotalAmount, c.BillVersion, c.BillMainSupplierBillID, c.BillURL, c.BillValidUntil, c.Money, c.MultiplierSize, c.Inspectorate_Id, c.Inspector_Id, c.IsAutoRpgu, c.IsFromPgu, c.UnifiedPayerIdentifier, c.AltPayerIdentifier, c.ApplicationID, c.TreasureBranch, c.BudgetIndexStatus, c.BudgetIndexPaymentType, c.BudgetIndexPurpose, c.BudgetIndexTaxPeriod, c.BudgetIndexTaxDocDate, c.BudgetIndexTaxDocNumber, c.BillSupplierOrgInfoName, c.BillSupplierOrgInfoINN, c.BillSupplierOrgInfoKPP, c.BillSupplierOrgInfoOGRN, c.BillSupplierOrgInfoAccountAccount, c.BillSupplierOrgInfoAccountSubAccount, c.BillSupplierOrgInfoAccountBankBIK, c.BillSupplierOrgInfoAccountBankName, c.BillSupplierOrgInfoAccountBankSWIFT, c.BillSupplierOrgInfoAccountBankCorrespondentBankAccount, c.DiscountDate, c.DiscountSize, c.DutyResidueSum, c.FOName, c.LSvFO, c.LSvUFK, c.TOFK, c.StatusProcessingQuittance, c.KBK, c.OKATO, c.PayerName, c.SrvCode,
+    per.Number AS PersonNumber,
+    c.BillTotalAmount / 100.0 AS BillTotalAmountMoney,
+    CASE WHEN q.Id IS NULL THEN NULL WHEN q.BillStatus IN ('1', '4') THEN 0 ELSE 2 END AS QuittanceStatus,
+    CASE WHEN q.Id IS NULL THEN NULL WHEN q.BillStatus = '1' THEN 'Сквитировано' WHEN q.BillStatus = '4' THEN 'Сквитировано с отсутствующим в системе платежом' ELSE 'Не сквитировано' END AS QuittanceStatusText,
+    CASE WHEN q.Id IS NULL THEN '' WHEN q.BillStatus = '1' THEN 'Сквитировано' WHEN q.BillStatus = '4' THEN 'Сквитировано с отсутствующим в системе платежом' ELSE 'Не сквитировано' END AS QuittanceStatusTextNew,
+    q.Annulment,
+    q.PaymentIdentificationDataPaymentIdentificationDataTypeSystemIdentifier AS PaymentTypePaymentIdentificationDataTypeSystemIdentifier,
+    COALESCE((SELECT SUM(p.PaymentTypeAmount) FROM GISGMPPaymentSet p WHERE p.PaymentTypeSupplierBillID = c.BillSupplierBillID), 0) AS UsedAmount,
+    COALESCE((SELECT SUM(p.PaymentTypeAmount) FROM GISGMPPaymentSet p WHERE p.PaymentTypeSupplierBillID = c.BillSupplierBillID), 0) / 100.0 AS UsedAmountMoney,
+    q.RefundAmount
+FROM GISGMPChargeSet c
+LEFT JOIN PersonSet per ON per.Id = c.Person_Id
+LEFT JOIN GISGMPQuittanceSet q ON q.Id = (SELECT MAX(q2.Id) FROM GISGMPQuittanceSet q2 WHERE q2.SupplierBillID = c.BillSupplierBillID);
+GO
+CREATE VIEW vwGISGMPPayment AS
+SELECT p.Id, p.ChangeStatus, p.KBK, p.OKATO, p.PayeeINN, p.PayeeKPP, p.PaymentTypeAmount, p.PaymentTypeApplicationID, p.PaymentTypeNarrative, p.PaymentTypePayeeBankAccAccountNumber, p.PaymentTypePayeeBankAccBIK, p.PaymentTypePayerIdentifier, p.PaymentTypePayerPA, p.PaymentTypePayerName, p.PaymentTypePaymentDate, p.PaymentTypeSupplierBillID, p.PaymentTypeBudgetIndexPaymentType, p.PaymentTypeBudgetIndexPurpose, p.PaymentTypeBudgetIndexStatus, p.PaymentTypeBudgetIndexTaxDocDate, p.PaymentTypeBudgetIndexTaxDocNumber, p.PaymentTypeBudgetIndexTaxPeriod, p.PaymentTypePaymentIdentificationDataTypeBankBIK, p.PaymentTypePaymentIdentificationDataTypeBankCorrespondentBankAccount, p.PaymentTypePaymentIdentificationDataTypeBankName, p.PaymentTypePaymentIdentificationDataTypeBankSWIFT, p.PaymentTypePaymentIdentificationDataTypeSystemIdentifier, p.PaymentTypePaymentIdentificationDataTypeUFK, p.RecipientServicesIdentifierField, p.Signature, p.Version, p.AccDocNumber, p.Person_Id, p.IsWaitingForSmevAnswer,
+    per.Number AS PersonNumber,
+    (SELECT MAX(c.Inspectorate_Id) FROM GISGMPChargeSet c WHERE c.BillSupplierBillID = p.PaymentTypeSupplierBillID) AS Inspectorate_Id,
+    p.PaymentTypeAmount / 100.0 AS PaymentTypeAmountText,
+    (SELECT CAST(q.BillStatus AS INT) FROM GISGMPQuittanceSet q WHERE q.Id = (SELECT MAX(q2.Id) FROM GISGMPQuittanceSet q2 WHERE q2.PaymentIdentificationDataPaymentIdentificationDataTypeSystemIdentifier = p.PaymentTypePaymentIdentificationDataTypeSystemIdentifier)) AS QuittanceBillStatus
+FROM GISGMPPaymentSet p
+LEFT JOIN PersonSet per ON per.Id = p.Person_Id;
+GO
 INSERT INTO RegionOptionSet (Id, ValueData) VALUES
     (66, '0'),
     (67, ''),

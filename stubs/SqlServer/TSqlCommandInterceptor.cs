@@ -1,6 +1,7 @@
 // Stand-in for SQL Server: rewrites, in each command, only the T-SQL forms that the project's SQL
 // uses into SQLite's: TOP n, ISNULL, string concatenation with '%', OFFSET … FETCH NEXT, the dbo.
-// prefix, and calls of the schema's inline table-valued functions.
+// prefix, and calls of the schema's inline table-valued functions. Readers answer a missing
+// column as SQL Server's do.
 using System.Collections.Generic;
 using System.Data.Common;
 using System.Data.Entity.Infrastructure.Interception;
@@ -66,7 +67,11 @@ namespace SqlServer
             command.CommandText = Rewrite(command.CommandText);
         }
 
-        public void ReaderExecuted(DbCommand command, DbCommandInterceptionContext<DbDataReader> interceptionContext) { }
+        public void ReaderExecuted(DbCommand command, DbCommandInterceptionContext<DbDataReader> interceptionContext)
+        {
+            if (interceptionContext.Result != null)
+                interceptionContext.Result = new SqlServerDataReader(interceptionContext.Result);
+        }
 
         public void ScalarExecuting(DbCommand command, DbCommandInterceptionContext<object> interceptionContext)
         {
