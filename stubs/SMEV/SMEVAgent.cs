@@ -83,7 +83,10 @@ namespace IS.DaldeNia.DAL.SMEV
         private static IEnumerable<GISGMPQuittance> QuittancesOf(GISGMPCharge charge)
         {
             var payments = PaymentsOf(charge.BillSupplierBillID);
-            var balance = charge.BillTotalAmount.GetValueOrDefault() - payments.Sum(x => x.PaymentTypeAmount.GetValueOrDefault());
+            // The amount sent is BillTotalAmount in kopecks, or the price in roubles (Money) when
+            // only that was set.
+            var total = charge.BillTotalAmount ?? (long)(charge.Money.GetValueOrDefault() * 100);
+            var balance = total - payments.Sum(x => x.PaymentTypeAmount.GetValueOrDefault());
             return payments.Select(p => new GISGMPQuittance
             {
                 SupplierBillID = charge.BillSupplierBillID,
