@@ -99,7 +99,7 @@ namespace IS.DaldeNia.DAL.GISGMP
 
                 count = new TotalCounterBase() { Count = _unitOfWork.ExecuteQueryWithoutBuildQuery<int>(GetGISGMPChargeQuery(personNumber, startDate, endDate.Value, uniquePaymentEdentifier, IsDisplayOnlyUnacknowledgeChargesByPayment, search, true)).Single() };
                 if (count.Count > 0)
-                    return _unitOfWork.ExecuteQueryWithoutBuildQuery<GISGMPChargeView>(AbstractDAO<GISGMPChargeView>.GetPaging(GetGISGMPChargeQuery(personNumber, startDate, endDate.Value, uniquePaymentEdentifier, IsDisplayOnlyUnacknowledgeChargesByPayment, search), page, limit, sort)).ToList();
+                    return _unitOfWork.ExecuteQueryWithoutBuildQuery<GISGMPChargeView>(AbstractDAO<GISGMPChargeView>.GetPaging(GetGISGMPChargeQuery(personNumber, startDate, endDate.Value, uniquePaymentEdentifier, IsDisplayOnlyUnacknowledgeChargesByPayment, search), (page - 1) * limit, limit, sort)).ToList();
                 else
                     return new List<GISGMPChargeView>();
             }
@@ -156,7 +156,7 @@ namespace IS.DaldeNia.DAL.GISGMP
             {
                 count = new TotalCounterBase() { Count = _unitOfWork.ExecuteQueryWithoutBuildQuery<int>(GetGISGMPChargesWithoutOperationQuery(search, true)).Single() };
                 if (count.Count > 0)
-                    return _unitOfWork.ExecuteQueryWithoutBuildQuery<GISGMPChargeView>(AbstractDAO<GISGMPChargeView>.GetPaging(GetGISGMPChargesWithoutOperationQuery(search), page, limit, sort)).ToList();
+                    return _unitOfWork.ExecuteQueryWithoutBuildQuery<GISGMPChargeView>(AbstractDAO<GISGMPChargeView>.GetPaging(GetGISGMPChargesWithoutOperationQuery(search), (page - 1) * limit, limit, sort)).ToList();
                 else
                     return new List<GISGMPChargeView>();
             }

@@ -23,5 +23,10 @@ namespace IS.DaldeNia.Core.Data
         public decimal? BillTotalAmountMoney { get; set; }
         public decimal? UsedAmountMoney { get; set; }
         public bool? IsChecked { get; set; }
+        public long? Operation_Id { get; set; }
+        public string SrvCode { get; set; }
+        public long? UsedAmount { get; set; }
+        public string QuittanceStatusTextNew { get; set; }
+        public bool? Annulment { get; set; }
     }
 }

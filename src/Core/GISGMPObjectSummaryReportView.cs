@@ -6,5 +6,7 @@ namespace IS.DaldeNia.Core.Data
     public class GISGMPObjectSummaryReportView
     {
         public string InspectorateName { get; set; }
+        public int Count { get; set; }
+        public decimal? Amount { get; set; }
     }
 }

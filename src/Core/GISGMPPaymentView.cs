@@ -19,5 +19,8 @@ namespace IS.DaldeNia.Core.Data
         public bool? IsWaitingForSmevAnswer { get; set; }
         public bool? IsExistPaymentDocument { get; set; }
         public bool? IsChecked { get; set; }
+        public string OKATO { get; set; }
+        public long? Inspectorate_Id { get; set; }
+        public long? PaymentDocumentSet_Id { get; set; }
     }
 }

@@ -1,3 +1,5 @@
+using System;
+
 namespace IS.DaldeNia.Core.Data
 {
     /// <summary>
@@ -6,5 +8,8 @@ namespace IS.DaldeNia.Core.Data
     public class GISGMPSentRefundView
     {
         public long Id { get; set; }
+        public string RefundId { get; set; }
+        public long? Person_Id { get; set; }
+        public DateTime? SuccessfulSendDate { get; set; }
     }
 }

@@ -494,6 +494,46 @@ SELECT p.Id, p.ChangeStatus, p.KBK, p.OKATO, p.PayeeINN, p.PayeeKPP, p.PaymentTy
 FROM GISGMPPaymentSet p
 LEFT JOIN PersonSet per ON per.Id = p.Person_Id;
 GO
+CREATE VIEW vwAllPayment AS
+SELECT Id, GISGMPPaymentId, MoneySum, MoneySum AS Residue
+FROM PaymentDocumentSet;
+GO
+CREATE VIEW vwGISGMPQuitance AS
+SELECT q.*, c.Inspectorate_Id, per.Number AS PersonNumber, q.Balance / 100.0 AS BalanceText
+FROM GISGMPQuittanceSet q
+LEFT JOIN GISGMPChargeSet c ON c.Id = (SELECT MAX(c2.Id) FROM GISGMPChargeSet c2 WHERE c2.BillSupplierBillID = q.SupplierBillID)
+LEFT JOIN PersonSet per ON per.Id = c.Person_Id;
+GO
+CREATE VIEW vwGISGMPRefund AS
+SELECT * FROM GISGMPRefundSet;
+GO
+CREATE VIEW vwGISGMPSentCharge AS
+SELECT * FROM GISGMPSentChargeSet;
+GO
+CREATE VIEW vwGISGMPSentRefund AS
+SELECT * FROM GISGMPSentRefundSet;
+GO
+CREATE VIEW vwGISGMPPerson AS
+SELECT Id, Name, PersonGroup_Id, gisgmpIdentityUL, gisgmpIdentityFL1, gisgmpIdentityFL2, gisgmpIdentityFL3, gisgmpIdentityUL201, gisgmpIdentityFL1201,
+    gisgmpIdentityFL2201, gisgmpIdentityFL27, gisgmpIdentityFL3201, gisgmpIdentityFL4, gisgmpIdentityIP21
+FROM PersonSet;
+GO
+CREATE FUNCTION dbo.fnGISGMPChargeSummaryReport (@BeginDate DATETIME, @EndDate DATETIME)
+RETURNS TABLE AS RETURN (
+    SELECT i.Name AS InspectorateName, COUNT(c.Id) AS Count, SUM(c.BillTotalAmount) / 100.0 AS Amount
+    FROM GISGMPChargeSet c JOIN InspectorateSet i ON i.Id = c.Inspectorate_Id
+    WHERE c.BillBillDate BETWEEN @BeginDate AND @EndDate
+    GROUP BY i.Name
+);
+GO
+CREATE FUNCTION dbo.fnGISGMPPaymentSummaryReport (@BeginDate DATETIME, @EndDate DATETIME)
+RETURNS TABLE AS RETURN (
+    SELECT i.Name AS InspectorateName, COUNT(p.Id) AS Count, SUM(p.PaymentTypeAmount) / 100.0 AS Amount
+    FROM vwGISGMPPayment p JOIN InspectorateSet i ON i.Id = p.Inspectorate_Id
+    WHERE p.PaymentTypePaymentDate BETWEEN @BeginDate AND @EndDate
+    GROUP BY i.Name
+);
+GO
 INSERT INTO RegionOptionSet (Id, ValueData) VALUES
     (66, '0'),
     (67, ''),

@@ -1,3 +1,5 @@
+using System;
+
 namespace IS.DaldeNia.Core.Data.Domain.GISGMP
 {
     /// <summary>
@@ -6,5 +8,13 @@ namespace IS.DaldeNia.Core.Data.Domain.GISGMP
     public class GISGMPQuittanceView
     {
         public long Id { get; set; }
+        public string SupplierBillID { get; set; }
+        public string PayerIdentifier { get; set; }
+        public DateTime? CreationDate { get; set; }
+        public string BillStatus { get; set; }
+        public long? Inspectorate_Id { get; set; }
+        public long? PersonNumber { get; set; }
+        public decimal? BalanceText { get; set; }
+        public long? RefundAmount { get; set; }
     }
 }

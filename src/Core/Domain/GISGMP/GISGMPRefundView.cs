@@ -1,3 +1,5 @@
+using System;
+
 namespace IS.DaldeNia.Core.Data.Domain.GISGMP
 {
     /// <summary>
@@ -6,5 +8,10 @@ namespace IS.DaldeNia.Core.Data.Domain.GISGMP
     public class GISGMPRefundView
     {
         public long Id { get; set; }
+        public string RefundId { get; set; }
+        public DateTime? RefundDocDate { get; set; }
+        public long? Inspectorate_Id { get; set; }
+        public long? Person_Id { get; set; }
+        public string ChangeStatus { get; set; }
     }
 }
