@@ -18,7 +18,7 @@ namespace IS.DaldeNia.DAL.GISGMP.Tests
             Uow = new UnitOfWork(false);
         }
 
-        public void Dispose()
+        public virtual void Dispose()
         {
             Uow.Dispose();
         }
