@@ -3,6 +3,7 @@
 using System.Data.SQLite;
 using System.IO;
 using System.Text.RegularExpressions;
+using IS.DaldeNia.Platform.DAL.Common;
 
 namespace SqlServer
 {
@@ -15,7 +16,7 @@ namespace SqlServer
         {
             if (File.Exists(path))
                 File.Delete(path);
-            var connectionString = "Data Source=" + path + ";DateTimeFormat=InvariantCulture;DateTimeFormatString=" + "yyyy-MM-dd HH:mm:ss.fffffff" + ";DateTimeKind=Unspecified";
+            var connectionString = "Data Source=" + path + ";DateTimeFormat=InvariantCulture;DateTimeFormatString=" + UnitOfWorkBase.DateTimeFormat + ";DateTimeKind=Unspecified";
             string schema;
             using (var stream = typeof(SqlServerDatabase).Assembly.GetManifestResourceStream("GISGMP.sql"))
             using (var reader = new StreamReader(stream))
