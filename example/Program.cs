@@ -51,9 +51,7 @@ namespace Example
 
                 Current.RegionCode = 54;
                 Current.Inspector = inspector;
-                Current.Inspector_Id = inspector.Id;
                 Current.Inspectorate = inspectorate;
-                Current.Inspectorate_Id = inspectorate.Id;
                 Current.InspectorateCode = "7";
 
                 var chargeDao = new GISGMPChargeDAO(uow);

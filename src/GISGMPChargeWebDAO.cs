@@ -161,7 +161,7 @@ SUM(RefundAmount) as  RefundAmount  FROM ({sss}) t",
                 {
                     sss = $@"SELECT Id FROM (
                                 SELECT * FROM(
-                                    SELECT CAST(CASE WHEN Id IN ({joinedSelectedItems})THEN 1 ELSE 0 END AS BIT ) AS IsChecked, * FROM(SELECT * FROM vwGISGMPCharge WHERE PersonNumber = {{0}} AND UsedAmount = 0 AND QuittanceStatusText !='Сквитировано'{search}) t) t WHERE 1 = 1 {customSearch} ) t";
+                                    SELECT CAST(CASE WHEN Id IN ({joinedSelectedItems})THEN 1 ELSE 0 END AS BIT ) AS IsChecked, * FROM(SELECT * FROM vwGISGMPCharge WHERE PersonNumber = {{0}} AND UsedAmount = 0 AND (QuittanceStatusText IS NULL OR QuittanceStatusText !='Сквитировано'){search}) t) t WHERE 1 = 1 {customSearch} ) t";
                 }
                 else
                 {
@@ -174,7 +174,7 @@ SUM(RefundAmount) as  RefundAmount  FROM ({sss}) t",
             {
                 if (typeSelect == "selectOnlyNotPayed")
                 {
-                    sss = $@"SELECT Id FROM (SELECT * FROM(SELECT CAST(0 AS BIT) AS IsChecked, * FROM(SELECT * FROM vwGISGMPCharge WHERE PersonNumber = {{0}} AND UsedAmount = 0 AND QuittanceStatusText !='Сквитировано' {search}) t) t WHERE 1 = 1 {customSearch} ) t";
+                    sss = $@"SELECT Id FROM (SELECT * FROM(SELECT CAST(0 AS BIT) AS IsChecked, * FROM(SELECT * FROM vwGISGMPCharge WHERE PersonNumber = {{0}} AND UsedAmount = 0 AND (QuittanceStatusText IS NULL OR QuittanceStatusText !='Сквитировано') {search}) t) t WHERE 1 = 1 {customSearch} ) t";
                 }
                 else
                 {

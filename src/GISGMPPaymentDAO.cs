@@ -282,7 +282,7 @@ namespace IS.DaldeNia.DAL.GISGMP
                 var pdtdao = new PaymentDocumentTypeDAO(_unitOfWork);
                 var pdvdao = new PaymentDocumentViewDAO(_unitOfWork);
 
-                KnownPayment paymentDocument = kpDao.Create();
+                KnownPayment paymentDocument = new KnownPayment();
                 // BIK is preferred. SWIFT is used only when BIK is null or blank. This same value
                 // is the key for the duplicate check below.
                 paymentDocument.GISGMPBankIdentity = string.IsNullOrWhiteSpace(gisgmpPayment.PaymentTypePaymentIdentificationDataTypeBankBIK) ? gisgmpPayment.PaymentTypePaymentIdentificationDataTypeBankSWIFT : gisgmpPayment.PaymentTypePaymentIdentificationDataTypeBankBIK;
@@ -305,9 +305,8 @@ namespace IS.DaldeNia.DAL.GISGMP
                 paymentDocument.Purpose = gisgmpPayment.PaymentTypeNarrative;
                 paymentDocument.IsClosed = false;
 
-                // The method returns before any SaveChanges, so a document with an unknown OKATO
-                // is not saved by this call. The message includes the code and the unique payment
-                // identifier.
+                // A document with an unknown OKATO is not added to the unit of work, so it is never
+                // saved. The message includes the code and the unique payment identifier.
                 if (paymentDocument.OKATO == null)
                 {
                     result += "Из ГИС ГМП получен платеж с ОКАТО, отсутствующим в справочнике текущей инспекции: " + gisgmpPayment.OKATO + "\n" +
@@ -329,6 +328,7 @@ namespace IS.DaldeNia.DAL.GISGMP
                     {
                         // This saves everything pending in the shared unit of work, not only the
                         // new document. The document's Id is known only after this call.
+                        _unitOfWork.DbSet<KnownPayment>().Add(paymentDocument);
                         _unitOfWork.SaveChanges();
                         result = PaymentsAddSuccess;
                         paymentDocument_Id = paymentDocument.Id;
@@ -340,8 +340,8 @@ namespace IS.DaldeNia.DAL.GISGMP
                 }
                 else
                 {
-                    // An unknown KBK leaves the document unsaved here and adds the code to the
-                    // failure text. paymentDocument_Id is left unchanged.
+                    // An unknown KBK leaves the document out of the unit of work and adds the code to
+                    // the failure text. paymentDocument_Id is left unchanged.
                     result += "Из ГИС ГМП получен платеж с КБК, отсутствующим в справочнике системы: " + gisgmpPayment.KBK +
                               "\n" +
                               "№ уникальный идентификатор платежа платежа: " +

@@ -1,4 +1,5 @@
 using System;
+using System.ComponentModel.DataAnnotations.Schema;
 
 namespace IS.DaldeNia.Core.Data
 {
@@ -25,7 +26,15 @@ namespace IS.DaldeNia.Core.Data
         public string BillMainSupplierBillID { get; set; }
         public string BillURL { get; set; }
         public DateTime? BillValidUntil { get; set; }
-        public decimal? Money { get; set; }
+        /// <summary>
+        /// The amount in roubles: BillTotalAmount holds it in kopecks.
+        /// </summary>
+        [NotMapped]
+        public decimal? Money
+        {
+            get { return BillTotalAmount / 100m; }
+            set { BillTotalAmount = (long?)(value * 100); }
+        }
         public int? MultiplierSize { get; set; }
         public long? Inspectorate_Id { get; set; }
         public long? Inspector_Id { get; set; }

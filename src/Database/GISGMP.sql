@@ -20,7 +20,6 @@ CREATE TABLE GISGMPChargeSet (
     BillMainSupplierBillID NVARCHAR(4000),
     BillURL NVARCHAR(4000),
     BillValidUntil DATETIME,
-    Money DECIMAL(18,2),
     MultiplierSize INT,
     Inspectorate_Id BIGINT,
     Inspector_Id BIGINT,
@@ -470,7 +469,7 @@ SELECT PguId, Charges, RequestId, CustomClaimNumber, NotFromPortal, TypePGU, Ins
 FROM EPGUCarRegistrationStatementSet;
 GO
 CREATE VIEW vwGISGMPCharge AS
-SELECT c.Id, c.BillSupplierBillID, c.ChangeStatus, c.ChangeDate, c.IsSended, c.PackageId, c.PackageDate, c.Person_Id, c.PguId, c.Operation_Id, c.BillBillDate, c.BillBillFor, c.BillTotalAmount, c.BillVersion, c.BillMainSupplierBillID, c.BillURL, c.BillValidUntil, c.Money, c.MultiplierSize, c.Inspectorate_Id, c.Inspector_Id, c.IsAutoRpgu, c.IsFromPgu, c.UnifiedPayerIdentifier, c.AltPayerIdentifier, c.ApplicationID, c.TreasureBranch, c.BudgetIndexStatus, c.BudgetIndexPaymentType, c.BudgetIndexPurpose, c.BudgetIndexTaxPeriod, c.BudgetIndexTaxDocDate, c.BudgetIndexTaxDocNumber, c.BillSupplierOrgInfoName, c.BillSupplierOrgInfoINN, c.BillSupplierOrgInfoKPP, c.BillSupplierOrgInfoOGRN, c.BillSupplierOrgInfoAccountAccount, c.BillSupplierOrgInfoAccountSubAccount, c.BillSupplierOrgInfoAccountBankBIK, c.BillSupplierOrgInfoAccountBankName, c.BillSupplierOrgInfoAccountBankSWIFT, c.BillSupplierOrgInfoAccountBankCorrespondentBankAccount, c.DiscountDate, c.DiscountSize, c.DutyResidueSum, c.FOName, c.LSvFO, c.LSvUFK, c.TOFK, c.StatusProcessingQuittance, c.KBK, c.OKATO, c.PayerName, c.SrvCode,
+SELECT c.Id, c.BillSupplierBillID, c.ChangeStatus, c.ChangeDate, c.IsSended, c.PackageId, c.PackageDate, c.Person_Id, c.PguId, c.Operation_Id, c.BillBillDate, c.BillBillFor, c.BillTotalAmount, c.BillVersion, c.BillMainSupplierBillID, c.BillURL, c.BillValidUntil, c.MultiplierSize, c.Inspectorate_Id, c.Inspector_Id, c.IsAutoRpgu, c.IsFromPgu, c.UnifiedPayerIdentifier, c.AltPayerIdentifier, c.ApplicationID, c.TreasureBranch, c.BudgetIndexStatus, c.BudgetIndexPaymentType, c.BudgetIndexPurpose, c.BudgetIndexTaxPeriod, c.BudgetIndexTaxDocDate, c.BudgetIndexTaxDocNumber, c.BillSupplierOrgInfoName, c.BillSupplierOrgInfoINN, c.BillSupplierOrgInfoKPP, c.BillSupplierOrgInfoOGRN, c.BillSupplierOrgInfoAccountAccount, c.BillSupplierOrgInfoAccountSubAccount, c.BillSupplierOrgInfoAccountBankBIK, c.BillSupplierOrgInfoAccountBankName, c.BillSupplierOrgInfoAccountBankSWIFT, c.BillSupplierOrgInfoAccountBankCorrespondentBankAccount, c.DiscountDate, c.DiscountSize, c.DutyResidueSum, c.FOName, c.LSvFO, c.LSvUFK, c.TOFK, c.StatusProcessingQuittance, c.KBK, c.OKATO, c.PayerName, c.SrvCode,
     per.Number AS PersonNumber,
     c.BillTotalAmount / 100.0 AS BillTotalAmountMoney,
     CASE WHEN q.Id IS NULL THEN NULL WHEN q.BillStatus IN ('1', '4') THEN 0 ELSE 2 END AS QuittanceStatus,

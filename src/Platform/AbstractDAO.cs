@@ -1,6 +1,8 @@
+using System;
 using System.Collections.Generic;
 using System.Data.Entity;
 using System.Linq;
+using System.Linq.Expressions;
 
 namespace IS.DaldeNia.Platform.DAL.Common
 {
@@ -31,9 +33,13 @@ namespace IS.DaldeNia.Platform.DAL.Common
             return DbSet.Add(DbSet.Create());
         }
 
+        /// <summary>
+        /// The row whose Id is id, read through DbSetView.
+        /// </summary>
         public virtual T GetById(long id)
         {
-            return DbSet.Find(id);
+            var row = Expression.Parameter(typeof(T));
+            return DbSetView.FirstOrDefault(Expression.Lambda<Func<T, bool>>(Expression.Equal(Expression.Property(row, "Id"), Expression.Constant(id)), row));
         }
 
         public virtual void Delete(long id)

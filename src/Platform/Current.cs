@@ -9,11 +9,28 @@ namespace IS.DaldeNia.Platform.Common
     {
         public static byte RegionCode { get; set; }
 
-        public static Inspector Inspector { get; set; }
+        private static Inspector inspector;
+        private static Inspectorate inspectorate;
+
+        /// <summary>
+        /// The signed-in inspector; setting it sets Inspector_Id too.
+        /// </summary>
+        public static Inspector Inspector
+        {
+            get { return inspector; }
+            set { inspector = value; Inspector_Id = value?.Id; }
+        }
 
         public static long? Inspector_Id { get; set; }
 
-        public static Inspectorate Inspectorate { get; set; }
+        /// <summary>
+        /// The signed-in inspectorate; setting it sets Inspectorate_Id too.
+        /// </summary>
+        public static Inspectorate Inspectorate
+        {
+            get { return inspectorate; }
+            set { inspectorate = value; Inspectorate_Id = value?.Id ?? 0; }
+        }
 
         public static long Inspectorate_Id { get; set; }
 

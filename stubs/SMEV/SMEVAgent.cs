@@ -83,9 +83,7 @@ namespace IS.DaldeNia.DAL.SMEV
         private static IEnumerable<GISGMPQuittance> QuittancesOf(GISGMPCharge charge)
         {
             var payments = PaymentsOf(charge.BillSupplierBillID);
-            // The amount sent is BillTotalAmount in kopecks, or the price in roubles (Money) when
-            // only that was set.
-            var total = charge.BillTotalAmount ?? (long)(charge.Money.GetValueOrDefault() * 100);
+            var total = charge.BillTotalAmount.GetValueOrDefault();
             var balance = total - payments.Sum(x => x.PaymentTypeAmount.GetValueOrDefault());
             return payments.Select(p => new GISGMPQuittance
             {

@@ -28,11 +28,13 @@ namespace IS.DaldeNia.DAL.GISGMP.Tests
         [Fact]
         public void EcisIdentityDocumentTypeComesWithItsDocumentType()
         {
-            Uow.DbSet<EcisIdentityDocumentType>().Add(new EcisIdentityDocumentType { IdentityDocumentType = new IdentityDocumentType { Code = 3, Name = "Паспорт" } });
+            var row = Uow.DbSet<EcisIdentityDocumentType>().Add(new EcisIdentityDocumentType { IdentityDocumentType = new IdentityDocumentType { Code = 3, Name = "Паспорт" } });
             Uow.SaveChanges();
 
             using (var uow = new Common.UnitOfWork(false))
                 Assert.Equal("Паспорт", new EcisIdentityDocumentTypeDAO(uow).GetAll().Single().IdentityDocumentType.Name);
+            using (var uow = new Common.UnitOfWork(false))
+                Assert.Equal("Паспорт", new EcisIdentityDocumentTypeDAO(uow).GetById(row.Id).IdentityDocumentType.Name);
         }
     }
 }

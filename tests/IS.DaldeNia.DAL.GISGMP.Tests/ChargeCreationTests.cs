@@ -112,7 +112,8 @@ namespace IS.DaldeNia.DAL.GISGMP.Tests
                 Assert.Equal("40101810", stored.BillSupplierOrgInfoAccountAccount);
                 Assert.Equal("Отделение", stored.BillSupplierOrgInfoAccountBankName);
                 Assert.Equal("30101810", stored.BillSupplierOrgInfoAccountBankCorrespondentBankAccount);
-                Assert.Equal(850m, stored.Money);
+                Assert.Equal(85000, stored.BillTotalAmount);
+                Assert.Equal(850.00m, new GISGMPChargeViewDAO(uow).GetById(charge.Id).BillTotalAmountMoney);
                 Assert.Null(stored.MultiplierSize);
                 Assert.Equal("1", stored.ChangeStatus);
                 Assert.False(stored.IsSended);

@@ -143,6 +143,13 @@ namespace IS.DaldeNia.DAL.GISGMP.Tests
             int total;
             Assert.Equal(new[] { "U2" }, Uins(dao.GetWithPagingForAdministrativeViolation(D, D, P1.Id, false, false, 0, 10, null, "", out total)));
             Assert.Empty(dao.GetWithPagingForAdministrativeViolation(D, D, P1.Id, true, true, 0, 10, null, "", out total));
+            var notQuittanced = new GISGMPCharge { BillSupplierBillID = "U4", Person_Id = P2.Id };
+            Uow.DbSet<GISGMPCharge>().Add(notQuittanced);
+            Uow.DbSet<GISGMPCharge>().Add(new GISGMPCharge { BillSupplierBillID = "U5", Person_Id = P2.Id });
+            Uow.DbSet<GISGMPQuittance>().Add(new GISGMPQuittance { SupplierBillID = "U4", BillStatus = "2" });
+            Uow.DbSet<GISGMPQuittance>().Add(new GISGMPQuittance { SupplierBillID = "U5", BillStatus = "1" });
+            Uow.SaveChanges();
+            Assert.Equal(new[] { C3.Id, notQuittanced.Id }, dao.GetIdSelectItemForCurrentPerson(null, 200, "", "", "selectOnlyNotPayed").OrderBy(x => x));
         }
 
         [Fact]

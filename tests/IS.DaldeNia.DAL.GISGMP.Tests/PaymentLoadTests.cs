@@ -28,7 +28,7 @@ namespace IS.DaldeNia.DAL.GISGMP.Tests
             Uow.DbSet<PaymentDocumentType>().Add(new PaymentDocumentType { ShortName = "ПП" });
             Uow.SaveChanges();
             Uow.DbSet<OKATO>().Add(new OKATO { Code = "45000000", Inspectorate_Id = inspectorate.Id });
-            charge = new GISGMPCharge { BillSupplierBillID = "U1", KBK = "K1", BillTotalAmount = 85000, UnifiedPayerIdentifier = "1010000000000123456789643", Person_Id = person.Id, Inspectorate_Id = inspectorate.Id, ChangeStatus = "1", BillBillDate = DateTime.Now };
+            charge = new GISGMPCharge { BillSupplierBillID = "U1", KBK = "K1", Money = 850, UnifiedPayerIdentifier = "1010000000000123456789643", Person_Id = person.Id, Inspectorate_Id = inspectorate.Id, ChangeStatus = "1", BillBillDate = DateTime.Now };
             Uow.DbSet<GISGMPCharge>().Add(charge);
             Uow.SaveChanges();
             Current.Inspectorate_Id = inspectorate.Id;
@@ -62,9 +62,13 @@ namespace IS.DaldeNia.DAL.GISGMP.Tests
             }
 
             dao.LoadGISGMPPayment(null, null, 1, out charges, out quittances, out payments, out created);
+            Uow.SaveChanges();
             Assert.Equal(0, created);
             using (var uow = new UnitOfWork(false))
+            {
                 Assert.Single(new GISGMPPaymentDAO(uow).GetByUIP("P1"));
+                Assert.Single(uow.DbSet<KnownPayment>());
+            }
         }
 
         [Fact]
@@ -118,13 +122,18 @@ namespace IS.DaldeNia.DAL.GISGMP.Tests
             var stored = new[] { "P1", "P2", "P3" }.Select(x => dao.CreateGISGMPPayment(Uow, Payment(x))).ToList();
             Uow.SaveChanges();
             new GISGMPPaymentDAO(new UnitOfWork(false)).CreatePaymentDocumentsByGisGmpPaymentList(new List<GISGMPPayment> { stored[0] }, true, person.Id, 42);
-            stored.Add(Payment("P4", kbk: "K9"));
+            stored.Insert(1, Payment("P4", kbk: "K9"));
 
-            var text = new GISGMPPaymentDAO(new UnitOfWork(false)).CreatePaymentDocumentsByGisGmpPaymentList(stored, true, person.Id, 42);
+            var listUow = new UnitOfWork(false);
+            var text = new GISGMPPaymentDAO(listUow).CreatePaymentDocumentsByGisGmpPaymentList(stored, true, person.Id, 42);
+            listUow.SaveChanges();
 
             Assert.Equal("Было выбрано платежей: 4 " + Environment.NewLine + "Создано платежей: 2" + Environment.NewLine + "Уже есть для данного лица: 1" + Environment.NewLine + "Платежей с ОКТМО или КБК, отсутствующими в справочниках: 1", text);
             using (var uow = new UnitOfWork(false))
+            {
                 Assert.Equal(3, new GISGMPPaymentDAO(uow).GetAllByPersonId(person.Id).Count);
+                Assert.Equal(3, uow.DbSet<KnownPayment>().Count());
+            }
         }
 
         [Fact]

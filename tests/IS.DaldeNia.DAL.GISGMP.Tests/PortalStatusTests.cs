@@ -17,7 +17,7 @@ namespace IS.DaldeNia.DAL.GISGMP.Tests
         private readonly Inspector automatic = new Inspector { FullName = "Автоматический" };
         private readonly Inspector user = new Inspector { FullName = "Пользователь" };
         private readonly EPGUCarRegistrationStatement statement = new EPGUCarRegistrationStatement { PguId = "12345", RequestId = "R1", NotFromPortal = false, Charges = "U1", ServiceCode = "SC", CustomClaimNumber = "CC", Inspectorate = 7 };
-        private readonly GISGMPCharge charge = new GISGMPCharge { BillSupplierBillID = "U1", PguId = "12345", ChangeStatus = "1", IsSended = true, Money = 300 };
+        private readonly GISGMPCharge charge = new GISGMPCharge { BillSupplierBillID = "U1", PguId = "12345", ChangeStatus = "1", IsSended = true, BillTotalAmount = 30000 };
 
         public PortalStatusTests()
         {
@@ -32,7 +32,6 @@ namespace IS.DaldeNia.DAL.GISGMP.Tests
             SetOption(RegionOption.RegionOptions.UrlZIPIDGISGMP, service.Url);
             SetOption(RegionOption.RegionOptions.InspectorForEditingStatementStatus, automatic.Id.ToString());
             Current.Inspector = user;
-            Current.Inspector_Id = user.Id;
             Current.Inspectorate = inspectorate;
             Current.InspectorateCode = "7";
             SMEVAgent.PortalStatuses.Clear();
@@ -112,7 +111,7 @@ namespace IS.DaldeNia.DAL.GISGMP.Tests
             Assert.Equal("R1", service.Calls[0].Value["requestId"]);
             Assert.Equal("8", service.Calls[0].Value["statusCode"]);
 
-            Uow.DbSet<GISGMPCharge>().Add(new GISGMPCharge { BillSupplierBillID = "U2", PguId = "12345", ChangeStatus = "1", IsSended = true, Money = 500 });
+            Uow.DbSet<GISGMPCharge>().Add(new GISGMPCharge { BillSupplierBillID = "U2", PguId = "12345", ChangeStatus = "1", IsSended = true, BillTotalAmount = 50000 });
             statement.Charges = "U1, U2";
             statement.IsTO = true;
             Uow.SaveChanges();
@@ -192,7 +191,9 @@ namespace IS.DaldeNia.DAL.GISGMP.Tests
             Assert.Equal(new[] { "88", "7" }, Sent("statusCode"));
             Assert.Equal("Оплачено", service.Calls[0].Value["comment"]);
             Assert.Equal(automatic.FullName, Current.Inspector.FullName);
-            Assert.Equal(88, Statuses().Single().StatusCode);
+            var status = Statuses().Single();
+            Assert.Equal(88, status.StatusCode);
+            Assert.Equal(automatic.Id, status.Inspector);
             using (var uow = new UnitOfWork(false))
                 Assert.Equal(2, uow.DbSet<Notification>().Count(x => x.Text.Contains("U1")));
         }
