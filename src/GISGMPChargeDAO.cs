@@ -1573,9 +1573,9 @@ namespace IS.DaldeNia.DAL.GISGMP
         {
             try
             {
-                // Returns 0 rather than null when no charge has this UIN. More than one match
-                // throws and is wrapped below.
-                return DbSet.Where(x => x.BillSupplierBillID == billSupplierBillID).Select(x => x.Id).SingleOrDefault();
+                // Returns null when no charge has this UIN. More than one match throws and is
+                // wrapped below.
+                return DbSet.Where(x => x.BillSupplierBillID == billSupplierBillID).Select(x => (long?)x.Id).SingleOrDefault();
             }
             catch (Exception e)
             {

@@ -724,7 +724,7 @@ namespace IS.DaldeNia.DAL.GISGMP
 
             int? serviceType = null;
             // Region 76 first finds the service type of the statement. Without a charge, it uses
-            // the first quittance's charge.
+            // the first quittance's charge; when that is not stored, the type stays unknown.
             if (Current.RegionCode == 76)
             {
                 // Определяеем на какую услугу пришло начисление.
@@ -738,7 +738,8 @@ namespace IS.DaldeNia.DAL.GISGMP
                     else
                     {
                         charge = new GISGMPChargeDAO(_uow).GetByUIN(quittanceList[0].SupplierBillID);
-                        statementView = new EPGUStatementViewDAO(_uow).GetByPguId(charge.PguId);
+                        if (charge != null)
+                            statementView = new EPGUStatementViewDAO(_uow).GetByPguId(charge.PguId);
                     }
                 }
 
@@ -857,7 +858,7 @@ namespace IS.DaldeNia.DAL.GISGMP
                                                         if (new GISGMPChargeViewDAO(_uow).GetByPguId(statement.PguId)
                                                                 .Count > 0)
                                                         {
-                                                            suiChange = gisgmpCharges.First().BillSupplierBillID;
+                                                            suiChange = charra.BillSupplierBillID;
                                                         }
 
                                                         // A non-numeric PguId makes this conversion throw.
@@ -865,7 +866,7 @@ namespace IS.DaldeNia.DAL.GISGMP
                                                         pguId = Convert.ToInt64(statement.PguId);
 
                                                         // The service key is the request ID, '#', then the
-                                                        // charge UIN. It is the UIN of the first charge when
+                                                        // charge UIN. It is the UIN of this charge when
                                                         // the statement has any charges, and empty
                                                         // otherwise.
                                                         suiChargePguId = statement.RequestId + "#" + suiChange;
@@ -1026,7 +1027,7 @@ namespace IS.DaldeNia.DAL.GISGMP
                                                     if (new GISGMPChargeViewDAO(_uow).GetByPguId(statement.PguId)
                                                             .Count > 0)
                                                     {
-                                                        suiChange = gisgmpCharges.First().BillSupplierBillID;
+                                                        suiChange = charra.BillSupplierBillID;
                                                     }
 
                                                     pguId = Convert.ToInt64(statement.PguId);
@@ -1179,7 +1180,7 @@ namespace IS.DaldeNia.DAL.GISGMP
                                                     if (new GISGMPChargeViewDAO(_uow).GetByPguId(statement.PguId)
                                                             .Count > 0)
                                                     {
-                                                        suiChange = gisgmpCharges.First().BillSupplierBillID;
+                                                        suiChange = charra.BillSupplierBillID;
                                                     }
 
                                                     // This variant sends pguId as 0. The key is the
@@ -1331,7 +1332,7 @@ namespace IS.DaldeNia.DAL.GISGMP
                                                         if (new GISGMPChargeViewDAO(_uow).GetByPguId(statement.PguId)
                                                                 .Count > 0)
                                                         {
-                                                            suiChange = gisgmpCharges.First().BillSupplierBillID;
+                                                            suiChange = charra.BillSupplierBillID;
                                                         }
 
                                                         pguId = Convert.ToInt64(statement.PguId);
@@ -1528,8 +1529,9 @@ namespace IS.DaldeNia.DAL.GISGMP
                 }
             }
 
-            // Region 2 handles a single charge only and does not look at quittances.
-            if (Current.RegionCode == 2)
+            // Region 2 handles a single charge passed in only and does not look at quittances;
+            // without a charge (as after a payment load) it does nothing and returns 0 below.
+            if (Current.RegionCode == 2 && gisgmpCharge != null)
             {
                 using (UnitOfWork _uow = new UnitOfWork(false))
                 {
@@ -1609,7 +1611,7 @@ namespace IS.DaldeNia.DAL.GISGMP
                 return 21;
             }
 
-            if (Current.RegionCode == 29)
+            if (Current.RegionCode == 29 && gisgmpCharge != null)
             {
                 using (UnitOfWork _uow = new UnitOfWork(false))
                 {

@@ -270,9 +270,9 @@ namespace IS.DaldeNia.DAL.GISGMP
             try
             {
                 var charge = new GISGMPChargeViewDAO(_unitOfWork).GetById(gisgmpCharge.Id);
-                // The check uses the charge passed in, not the copy read from the database just
-                // above.
-                if (!GISGMPHelper.IsNotQuittanceCharge(gisgmpCharge))
+                // The check uses the copy read from the database just above, not the charge
+                // passed in, which may be older.
+                if (!GISGMPHelper.IsNotQuittanceCharge(charge))
                     throw new Exception("Начисление уже сквитировано, либо запрос находится в обработке. Для повторного квитирования отмените предыдущее квитирование.");
 
                 var paymentDAO = new GISGMPPaymentViewDAO(_unitOfWork);

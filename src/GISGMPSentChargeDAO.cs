@@ -57,7 +57,7 @@ namespace IS.DaldeNia.DAL.GISGMP
                 DiscountDate = gisgmpCharge.DiscountDate,
                 DiscountSize = gisgmpCharge.DiscountSize,
                 DutyResidueSum = gisgmpCharge.DutyResidueSum,
-                ErrorText = gisgmpCharge.FOName,
+                ErrorText = gisgmpCharge.ErrorText,
                 Inspectorate_Id = gisgmpCharge.Inspectorate_Id,
                 Inspector_Id = gisgmpCharge.Inspector_Id,
                 IsSended = gisgmpCharge.IsSended,

@@ -64,6 +64,7 @@ namespace IS.DaldeNia.Core.Data
         public decimal? DiscountSize { get; set; }
         public decimal? DutyResidueSum { get; set; }
         public string FOName { get; set; }
+        public string ErrorText { get; set; }
         public string LSvFO { get; set; }
         public string LSvUFK { get; set; }
         public string TOFK { get; set; }

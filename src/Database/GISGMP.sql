@@ -49,6 +49,7 @@ CREATE TABLE GISGMPChargeSet (
     DiscountSize DECIMAL(18,2),
     DutyResidueSum DECIMAL(18,2),
     FOName NVARCHAR(4000),
+    ErrorText NVARCHAR(4000),
     LSvFO NVARCHAR(4000),
     LSvUFK NVARCHAR(4000),
     TOFK NVARCHAR(4000),

@@ -51,7 +51,7 @@ namespace IS.DaldeNia.DAL.GISGMP.Tests
             Assert.Null(dao.GetChargeId(0));
             Assert.Null(dao.GetChargeId(6));
             Assert.Equal(c1.Id, dao.GetChargeIdByBillSupplierBillID("111"));
-            Assert.Equal(0, dao.GetChargeIdByBillSupplierBillID("999"));
+            Assert.Null(dao.GetChargeIdByBillSupplierBillID("999"));
         }
 
         [Fact]

@@ -125,6 +125,7 @@ namespace IS.DaldeNia.DAL.GISGMP.Tests
         public void SendQuittanceSmev3_RefusesQuittancedObjects_SendsOtherwise()
         {
             var charge = SendCharge("U1", 1000);
+            var second = SendCharge("U2", 1000);
             var bank = Pay("other", 1000, "1");
             var dao = new GISGMPPaymentDAO(Uow);
             var payment = dao.CreateGISGMPPayment(Uow, bank);
@@ -136,13 +137,12 @@ namespace IS.DaldeNia.DAL.GISGMP.Tests
             Assert.True(quittanceDao.SendQuittanceSmev3(chargeView, new List<GISGMPPayment> { payment }, out smevId));
             Assert.NotNull(smevId);
 
-            chargeView.QuittanceStatusText = "Сквитировано";
+            // The view passed in was read before the quittance came: the charge is checked afresh.
+            quittanceDao.LoadQuittanceByPayerIdentifier(new List<string> { charge.UnifiedPayerIdentifier }, 1);
             var refused = Assert.Throws<ApplicationException>(() => quittanceDao.SendQuittanceSmev3(chargeView, new List<GISGMPPayment> { payment }, out smevId));
             Assert.Contains("Начисление уже сквитировано", refused.Message);
 
-            quittanceDao.LoadQuittanceByPayerIdentifier(new List<string> { charge.UnifiedPayerIdentifier }, 1);
-            chargeView.QuittanceStatusText = null;
-            refused = Assert.Throws<ApplicationException>(() => quittanceDao.SendQuittanceSmev3(chargeView, new List<GISGMPPayment> { payment }, out smevId));
+            refused = Assert.Throws<ApplicationException>(() => quittanceDao.SendQuittanceSmev3(new GISGMPChargeViewDAO(Uow).GetById(second.Id), new List<GISGMPPayment> { payment }, out smevId));
             Assert.Contains("Платеж уже сквитирован", refused.Message);
         }
 

@@ -231,11 +231,26 @@ namespace IS.DaldeNia.DAL.GISGMP.Tests
         [Fact]
         public void AfterLoad_TakesTheChargesOfTheQuittances()
         {
-            Current.RegionCode = 76;
-            new GISGMPPaymentDAO(Uow).AfterLoadGISGMPPayment(new List<GISGMPQuittance> { new GISGMPQuittance { SupplierBillID = "U1", BillStatus = "1" } }, false);
-            Assert.Equal(new[] { "88", "7" }, Sent("statusCode"));
+            Uow.DbSet<EPGUCarRegistrationStatement>().Add(new EPGUCarRegistrationStatement { PguId = "67890", RequestId = "R2", NotFromPortal = false, Charges = "U2", Inspectorate = 7 });
+            Uow.DbSet<GISGMPCharge>().Add(new GISGMPCharge { BillSupplierBillID = "U2", PguId = "67890", ChangeStatus = "1", IsSended = true });
+            Uow.SaveChanges();
+            var quittances = new[] { "U9", "U1", "U2" }.Select(x => new GISGMPQuittance { SupplierBillID = x, BillStatus = "1" }).ToList();
+            var dao = new GISGMPPaymentDAO(Uow);
+
+            // Regions 2 and 29 handle only a charge passed in: after a load there is none.
             Current.RegionCode = 2;
-            Assert.Throws<ApplicationException>(() => new GISGMPPaymentDAO(Uow).AfterLoadGISGMPPayment(new List<GISGMPQuittance> { new GISGMPQuittance() }, false));
+            dao.AfterLoadGISGMPPayment(quittances, false);
+            Current.RegionCode = 29;
+            dao.AfterLoadGISGMPPayment(quittances, false);
+            Assert.Empty(Statuses());
+            Assert.Empty(service.Calls);
+
+            // The first quittance's charge is unknown; each statement gets its own charge's UIN.
+            Current.RegionCode = 76;
+            dao.AfterLoadGISGMPPayment(quittances, false);
+            Assert.Equal(new[] { "R1#U1", "R1#U1", "R2#U2", "R2#U2" }, Sent("requestId"));
+            using (var uow = new UnitOfWork(false))
+                Assert.Equal(2, uow.DbSet<Notification>().Count(x => x.Text.Contains("U2 по заявлению №67890")));
         }
     }
 }

@@ -64,6 +64,8 @@ namespace IS.DaldeNia.DAL.GISGMP.Tests
         [Fact]
         public void SentHistory_NewestSuccessfulAndHistoryLists()
         {
+            C1.FOName = "Финорган";
+            C1.ErrorText = "Ошибка";
             new GISGMPSentChargeDAO(Uow).Add(C1);
             Uow.SaveChanges();
             C1.BillBillFor = "Изменено";
@@ -75,6 +77,7 @@ namespace IS.DaldeNia.DAL.GISGMP.Tests
             Uow.SaveChanges();
 
             Assert.Equal("Изменено", new GISGMPSentChargeDAO(Uow).GetLastSuccessfulSentByUIN("U1").BillBillFor);
+            Assert.Equal("Ошибка", new GISGMPSentChargeDAO(Uow).GetLastSuccessfulSentByUIN("U1").ErrorText);
             Assert.Null(new GISGMPSentChargeDAO(Uow).GetLastSuccessfulSentByUIN("U2"));
             Assert.Equal("Новая", new GISGMPSentRefundDAO(Uow).GetLastSuccessfulSentByUIV("V1").Reason);
             Assert.Equal(2, new GISGMPSentChargeViewDAO(Uow).GetHistory("U1").Count);
