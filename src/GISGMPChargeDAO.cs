@@ -347,16 +347,16 @@ namespace IS.DaldeNia.DAL.GISGMP
                                         //вызов сервиса смены статуса в ПГУ
                                         if (statement.NotFromPortal != null && statement.NotFromPortal == false)
                                         {
-                                            // The option is read through a separate unit of work,
-                                            // not the one that holds the pending status row.
-                                            string zipidUrl = new RegionOptionDAO(new UnitOfWork(false)).Get(RegionOption.RegionOptions.UrlZIPIDGISGMP).ValueData;
+                                            // The option is read through the unit of work that
+                                            // holds the pending status row; reading saves nothing.
+                                            string zipidUrl = new RegionOptionDAO(uow).Get(RegionOption.RegionOptions.UrlZIPIDGISGMP).ValueData;
                                             // "LOCALSTATUS" skips the remote status service. The
                                             // local status row is still saved.
                                             if (zipidUrl != "LOCALSTATUS")
                                             {
-                                                var taltatorOrderService = new TaltatorOrderServiceReference.TaltatorOrderServiceClient("BasicHttpBinding_ITaltatorOrderService", zipidUrl);
                                                 if (String.IsNullOrWhiteSpace(zipidUrl))
                                                     throw new ApplicationException("Не указан адрес сервиса смены статусов. Необходимо указать адрес в Областных опциях.");
+                                                var taltatorOrderService = new TaltatorOrderServiceReference.TaltatorOrderServiceClient("BasicHttpBinding_ITaltatorOrderService", zipidUrl);
 
                                                 long pguIdNumber;
                                                 string toUidFormat;
@@ -396,6 +396,9 @@ namespace IS.DaldeNia.DAL.GISGMP
                                                 soapMessage = taltatorOrderService.SetStatus(toUidFormat, pguIdNumber, 7, "Ожидает оплаты", Current.Inspector != null
                                                               ? Current.Inspector.FullName
                                                               : "", false, null);
+
+                                                if (soapMessage != null)
+                                                    throw new ApplicationException(soapMessage);
                                             }
                                         }
                                     }
@@ -432,12 +435,12 @@ namespace IS.DaldeNia.DAL.GISGMP
                                         //вызов сервиса смены статуса в ПГУ
                                         if (statement.NotFromPortal != null && statement.NotFromPortal == false)
                                         {
-                                            string zipidUrl = new RegionOptionDAO(new UnitOfWork(false)).Get(RegionOption.RegionOptions.UrlZIPIDGISGMP).ValueData;
+                                            string zipidUrl = new RegionOptionDAO(uow).Get(RegionOption.RegionOptions.UrlZIPIDGISGMP).ValueData;
                                             if (zipidUrl != "LOCALSTATUS")
                                             {
-                                                var taltatorOrderService = new TaltatorOrderServiceReference.TaltatorOrderServiceClient("BasicHttpBinding_ITaltatorOrderService", zipidUrl);
                                                 if (String.IsNullOrWhiteSpace(zipidUrl))
                                                     throw new ApplicationException("Не указан адрес сервиса смены статусов. Необходимо указать адрес в Областных опциях.");
+                                                var taltatorOrderService = new TaltatorOrderServiceReference.TaltatorOrderServiceClient("BasicHttpBinding_ITaltatorOrderService", zipidUrl);
 
                                                 long pguIdNumber;
                                                 string toUidFormat;
@@ -505,12 +508,12 @@ namespace IS.DaldeNia.DAL.GISGMP
                                         //вызов сервиса смены статуса в ПГУ
                                         if (statement.NotFromPortal != null && statement.NotFromPortal == false)
                                         {
-                                            string zipidUrl = new RegionOptionDAO(new UnitOfWork(false)).Get(RegionOption.RegionOptions.UrlZIPIDGISGMP).ValueData;
+                                            string zipidUrl = new RegionOptionDAO(uow).Get(RegionOption.RegionOptions.UrlZIPIDGISGMP).ValueData;
                                             if (zipidUrl != "LOCALSTATUS")
                                             {
-                                                var taltatorOrderService = new TaltatorOrderServiceReference.TaltatorOrderServiceClient("BasicHttpBinding_ITaltatorOrderService", zipidUrl);
                                                 if (String.IsNullOrWhiteSpace(zipidUrl))
                                                     throw new ApplicationException("Не указан адрес сервиса смены статусов. Необходимо указать адрес в Областных опциях.");
+                                                var taltatorOrderService = new TaltatorOrderServiceReference.TaltatorOrderServiceClient("BasicHttpBinding_ITaltatorOrderService", zipidUrl);
 
                                                 long pguIdNumber;
                                                 string toUidFormat;
@@ -574,12 +577,12 @@ namespace IS.DaldeNia.DAL.GISGMP
                                         //вызов сервиса смены статуса в ПГУ
                                         if (statement.NotFromPortal != null && statement.NotFromPortal == false)
                                         {
-                                            string zipidUrl = new RegionOptionDAO(new UnitOfWork(false)).Get(RegionOption.RegionOptions.UrlZIPIDGISGMP).ValueData;
+                                            string zipidUrl = new RegionOptionDAO(uow).Get(RegionOption.RegionOptions.UrlZIPIDGISGMP).ValueData;
                                             if (zipidUrl != "LOCALSTATUS")
                                             {
-                                                var taltatorOrderService = new TaltatorOrderServiceReference.TaltatorOrderServiceClient("BasicHttpBinding_ITaltatorOrderService", zipidUrl);
                                                 if (String.IsNullOrWhiteSpace(zipidUrl))
                                                     throw new ApplicationException("Не указан адрес сервиса смены статусов. Необходимо указать адрес в Областных опциях.");
+                                                var taltatorOrderService = new TaltatorOrderServiceReference.TaltatorOrderServiceClient("BasicHttpBinding_ITaltatorOrderService", zipidUrl);
 
                                                 long pguIdNumber;
                                                 string toUidFormat;
@@ -774,12 +777,12 @@ namespace IS.DaldeNia.DAL.GISGMP
                                                 //вызов сервиса смены статуса в ПГУ
                                                 if (statement.NotFromPortal != null && statement.NotFromPortal == false)
                                                 {
-                                                    string zipidUrl = new RegionOptionDAO(new UnitOfWork(false)).Get(RegionOption.RegionOptions.UrlZIPIDGISGMP).ValueData;
+                                                    string zipidUrl = new RegionOptionDAO(uow).Get(RegionOption.RegionOptions.UrlZIPIDGISGMP).ValueData;
                                                     if (zipidUrl != "LOCALSTATUS")
                                                     {
-                                                        var taltatorOrderService = new TaltatorOrderServiceReference.TaltatorOrderServiceClient("BasicHttpBinding_ITaltatorOrderService", zipidUrl);
                                                         if (String.IsNullOrWhiteSpace(zipidUrl))
                                                             throw new ApplicationException("Не указан адрес сервиса смены статусов. Необходимо указать адрес в Областных опциях.");
+                                                        var taltatorOrderService = new TaltatorOrderServiceReference.TaltatorOrderServiceClient("BasicHttpBinding_ITaltatorOrderService", zipidUrl);
 
                                                         long pguIdNumber;
                                                         string toUidFormat;
@@ -872,12 +875,12 @@ namespace IS.DaldeNia.DAL.GISGMP
                                             //вызов сервиса смены статуса в ПГУ
                                             if (statement.NotFromPortal != null && statement.NotFromPortal == false)
                                             {
-                                                string zipidUrl = new RegionOptionDAO(new UnitOfWork(false)).Get(RegionOption.RegionOptions.UrlZIPIDGISGMP).ValueData;
+                                                string zipidUrl = new RegionOptionDAO(uow).Get(RegionOption.RegionOptions.UrlZIPIDGISGMP).ValueData;
                                                 if (zipidUrl != "LOCALSTATUS")
                                                 {
-                                                    var taltatorOrderService = new TaltatorOrderServiceReference.TaltatorOrderServiceClient("BasicHttpBinding_ITaltatorOrderService", zipidUrl);
                                                     if (String.IsNullOrWhiteSpace(zipidUrl))
                                                         throw new ApplicationException("Не указан адрес сервиса смены статусов. Необходимо указать адрес в Областных опциях.");
+                                                    var taltatorOrderService = new TaltatorOrderServiceReference.TaltatorOrderServiceClient("BasicHttpBinding_ITaltatorOrderService", zipidUrl);
 
                                                     long pguIdNumber;
                                                     string toUidFormat = String.Empty;
@@ -937,7 +940,7 @@ namespace IS.DaldeNia.DAL.GISGMP
                                             {
                                                 // The address of this region's endpoint comes from
                                                 // the PpRgnMoAsyncUrl region option.
-                                                string ppRgnUrl = new RegionOptionDAO(new UnitOfWork(false)).Get(RegionOption.RegionOptions.PpRgnMoAsyncUrl).ValueData;
+                                                string ppRgnUrl = new RegionOptionDAO(uow).Get(RegionOption.RegionOptions.PpRgnMoAsyncUrl).ValueData;
                                                 var agent = new SMEVAgent();
                                                 agent.Smev29SendStatus(ppRgnUrl, statement.RequestId, 12, new GISGMPChargeViewDAO(uow).GetByPguId(statement.PguId).First().BillSupplierBillID, Current.Inspector != null ? Current.Inspector.FullName : null, Current.Inspector != null ? Current.Inspector.Post : null, false, Current.InspectorateCode);
                                             }

@@ -836,18 +836,18 @@ namespace IS.DaldeNia.DAL.GISGMP
                                                 // option 76. "LOCALSTATUS" means the status is kept
                                                 // only locally, with no service call and no
                                                 // notifications.
-                                                string addressRegOption = (new RegionOptionDAO(new UnitOfWork(false))).Get(76).ValueData;
+                                                string addressRegOption = (new RegionOptionDAO(_uow)).Get(76).ValueData;
                                                 if (addressRegOption != "LOCALSTATUS")
                                                 {
+                                                    if (String.IsNullOrWhiteSpace(addressRegOption))
+                                                    {
+                                                        throw new ApplicationException("Не указан адрес сервиса смены статусов. Необходимо указать адрес в Областных опциях.");
+                                                    }
                                                     TaltatorOrderServiceReference.TaltatorOrderServiceClient proxy =
                                                         new TaltatorOrderServiceReference.TaltatorOrderServiceClient(
                                                             "BasicHttpBinding_ITaltatorOrderService",
                                                             addressRegOption);
 
-                                                    if (String.IsNullOrWhiteSpace(addressRegOption))
-                                                    {
-                                                        throw new ApplicationException("Не указан адрес сервиса смены статусов. Необходимо указать адрес в Областных опциях.");
-                                                    }
 
                                                     //1) вызвать сервис SetStatus для Заявления ЕПГУ 
                                                     //в параметре СУИ передавать номер начисления, а не квитирования
@@ -1008,18 +1008,18 @@ namespace IS.DaldeNia.DAL.GISGMP
                                         string suiChargePguId = "";
                                         if (statement.NotFromPortal == false)
                                         {
-                                            string addressRegOption = (new RegionOptionDAO(new UnitOfWork(false))).Get(76).ValueData;
+                                            string addressRegOption = (new RegionOptionDAO(_uow)).Get(76).ValueData;
                                             if (addressRegOption != "LOCALSTATUS")
                                             {
+                                                if (String.IsNullOrWhiteSpace(addressRegOption))
+                                                {
+                                                    throw new ApplicationException("Не указан адрес сервиса смены статусов. Необходимо указать адрес в Областных опциях.");
+                                                }
                                                 TaltatorOrderServiceReference.TaltatorOrderServiceClient proxy =
                                                     new TaltatorOrderServiceReference.TaltatorOrderServiceClient(
                                                         "BasicHttpBinding_ITaltatorOrderService",
                                                         addressRegOption);
 
-                                                if (String.IsNullOrWhiteSpace(addressRegOption))
-                                                {
-                                                    throw new ApplicationException("Не указан адрес сервиса смены статусов. Необходимо указать адрес в Областных опциях.");
-                                                }
 
                                                 var suiChange = "";
                                                 try
@@ -1161,18 +1161,18 @@ namespace IS.DaldeNia.DAL.GISGMP
                                         string suiChargePguId = "";
                                         if (statement.NotFromPortal == false)
                                         {
-                                            string addressRegOption = (new RegionOptionDAO(new UnitOfWork(false))).Get(76).ValueData;
+                                            string addressRegOption = (new RegionOptionDAO(_uow)).Get(76).ValueData;
                                             if (addressRegOption != "LOCALSTATUS")
                                             {
+                                                if (String.IsNullOrWhiteSpace(addressRegOption))
+                                                {
+                                                    throw new ApplicationException("Не указан адрес сервиса смены статусов. Необходимо указать адрес в Областных опциях.");
+                                                }
                                                 TaltatorOrderServiceReference.TaltatorOrderServiceClient proxy =
                                                     new TaltatorOrderServiceReference.TaltatorOrderServiceClient(
                                                         "BasicHttpBinding_ITaltatorOrderService",
                                                         addressRegOption);
 
-                                                if (String.IsNullOrWhiteSpace(addressRegOption))
-                                                {
-                                                    throw new ApplicationException("Не указан адрес сервиса смены статусов. Необходимо указать адрес в Областных опциях.");
-                                                }
 
                                                 var suiChange = "";
                                                 try
@@ -1313,18 +1313,18 @@ namespace IS.DaldeNia.DAL.GISGMP
                                             string suiChargePguId = "";
                                             if (statement.NotFromPortal == false)
                                             {
-                                                string addressRegOption = (new RegionOptionDAO(new UnitOfWork(false))).Get(76).ValueData;
+                                                string addressRegOption = (new RegionOptionDAO(_uow)).Get(76).ValueData;
                                                 if (addressRegOption != "LOCALSTATUS")
                                                 {
+                                                    if (String.IsNullOrWhiteSpace(addressRegOption))
+                                                    {
+                                                        throw new ApplicationException("Не указан адрес сервиса смены статусов. Необходимо указать адрес в Областных опциях.");
+                                                    }
                                                     TaltatorOrderServiceReference.TaltatorOrderServiceClient proxy =
                                                         new TaltatorOrderServiceReference.TaltatorOrderServiceClient(
                                                             "BasicHttpBinding_ITaltatorOrderService",
                                                             addressRegOption);
 
-                                                    if (String.IsNullOrWhiteSpace(addressRegOption))
-                                                    {
-                                                        throw new ApplicationException("Не указан адрес сервиса смены статусов. Необходимо указать адрес в Областных опциях.");
-                                                    }
 
                                                     var suiChange = "";
                                                     try
@@ -1558,17 +1558,17 @@ namespace IS.DaldeNia.DAL.GISGMP
                         string requestId = statement.RequestId;
                         if (statement.NotFromPortal == false)
                         {
-                            string addressRegOption = (new RegionOptionDAO(new UnitOfWork(false))).Get(76).ValueData;
+                            string addressRegOption = (new RegionOptionDAO(_uow)).Get(76).ValueData;
                             if (addressRegOption != "LOCALSTATUS")
                             {
-                                TaltatorOrderServiceReference.TaltatorOrderServiceClient proxy =
-                                    new TaltatorOrderServiceReference.TaltatorOrderServiceClient(
-                                        "BasicHttpBinding_ITaltatorOrderService",
-                                        addressRegOption);
                                 if (String.IsNullOrWhiteSpace(addressRegOption))
                                 {
                                     throw new ApplicationException("Не указан адрес сервиса смены статусов. Необходимо указать адрес в Областных опциях.");
                                 }
+                                TaltatorOrderServiceReference.TaltatorOrderServiceClient proxy =
+                                    new TaltatorOrderServiceReference.TaltatorOrderServiceClient(
+                                        "BasicHttpBinding_ITaltatorOrderService",
+                                        addressRegOption);
 
                                 // Only the request ID is sent, with pguId 0.
                                 string resultText = proxy.SetStatus(requestId, pguId,
