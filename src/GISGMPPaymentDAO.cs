@@ -848,7 +848,6 @@ namespace IS.DaldeNia.DAL.GISGMP
                                                             "BasicHttpBinding_ITaltatorOrderService",
                                                             addressRegOption);
 
-
                                                     //1) вызвать сервис SetStatus для Заявления ЕПГУ 
                                                     //в параметре СУИ передавать номер начисления, а не квитирования
 
@@ -1020,7 +1019,6 @@ namespace IS.DaldeNia.DAL.GISGMP
                                                         "BasicHttpBinding_ITaltatorOrderService",
                                                         addressRegOption);
 
-
                                                 var suiChange = "";
                                                 try
                                                 {
@@ -1173,7 +1171,6 @@ namespace IS.DaldeNia.DAL.GISGMP
                                                         "BasicHttpBinding_ITaltatorOrderService",
                                                         addressRegOption);
 
-
                                                 var suiChange = "";
                                                 try
                                                 {
@@ -1324,7 +1321,6 @@ namespace IS.DaldeNia.DAL.GISGMP
                                                         new TaltatorOrderServiceReference.TaltatorOrderServiceClient(
                                                             "BasicHttpBinding_ITaltatorOrderService",
                                                             addressRegOption);
-
 
                                                     var suiChange = "";
                                                     try
