@@ -47,36 +47,36 @@ namespace IS.DaldeNia.DAL.GISGMP
             {
                 startDate = DateHelper.StartOfDay(startDate);
                 endDate = DateHelper.EndOfDay(endDate);
-                string isNotPayedSss = string.Empty;
-                string sss = string.Empty;
+                string payedFilter = string.Empty;
+                string query = string.Empty;
                 if (isNotPayed)
                 {
-                    isNotPayedSss = " AND (QuittanceStatusText IS NULL OR (QuittanceStatusText <> 'Сквитировано' AND QuittanceStatusText <> 'Сквитировано с отсутствующим в системе платежом')) ";
+                    payedFilter = " AND (QuittanceStatusText IS NULL OR (QuittanceStatusText <> 'Сквитировано' AND QuittanceStatusText <> 'Сквитировано с отсутствующим в системе платежом')) ";
                 }
                 if (selectedItemsId != null && selectedItemsId.Count > 0)
                 {
                     string joinedSelectedItems = string.Join(",", selectedItemsId);
                     if (isNotSended)
                     {
-                        sss = $@"SELECT * FROM(SELECT *, CAST(CASE WHEN Id IN ({joinedSelectedItems})THEN 1 ELSE 0 END AS BIT ) AS IsChecked FROM(SELECT * FROM vwGISGMPCharge WHERE BillBillDate BETWEEN {{0}} AND {{1}} AND ({{2}} IS NULL OR Inspectorate_Id = {{2}}) AND IsSended = 0 {isNotPayedSss}{search}) t) t WHERE 1 = 1 {customSearch}";
+                        query = $@"SELECT * FROM(SELECT *, CAST(CASE WHEN Id IN ({joinedSelectedItems})THEN 1 ELSE 0 END AS BIT ) AS IsChecked FROM(SELECT * FROM vwGISGMPCharge WHERE BillBillDate BETWEEN {{0}} AND {{1}} AND ({{2}} IS NULL OR Inspectorate_Id = {{2}}) AND IsSended = 0 {payedFilter}{search}) t) t WHERE 1 = 1 {customSearch}";
                     }
                     else
                     {
-                        sss = $@"SELECT * FROM(SELECT *, CAST(CASE WHEN Id IN ({joinedSelectedItems})THEN 1 ELSE 0 END AS BIT ) AS IsChecked FROM(SELECT * FROM vwGISGMPCharge WHERE BillBillDate BETWEEN {{0}} AND {{1}} AND ({{2}} IS NULL OR Inspectorate_Id = {{2}}) {isNotPayedSss}{search}) t) t WHERE 1 = 1 {customSearch}";
+                        query = $@"SELECT * FROM(SELECT *, CAST(CASE WHEN Id IN ({joinedSelectedItems})THEN 1 ELSE 0 END AS BIT ) AS IsChecked FROM(SELECT * FROM vwGISGMPCharge WHERE BillBillDate BETWEEN {{0}} AND {{1}} AND ({{2}} IS NULL OR Inspectorate_Id = {{2}}) {payedFilter}{search}) t) t WHERE 1 = 1 {customSearch}";
                     }
                 }
                 else if (isNotSended)
                 {
-                    sss = $@"SELECT * FROM(SELECT *, CAST(0 AS BIT) AS IsChecked FROM(SELECT * FROM vwGISGMPCharge WHERE BillBillDate BETWEEN {{0}} AND {{1}} AND ({{2}} IS NULL OR Inspectorate_Id = {{2}}) AND IsSended = 0 {isNotPayedSss}{search}) t) t WHERE 1 = 1 {customSearch}";
+                    query = $@"SELECT * FROM(SELECT *, CAST(0 AS BIT) AS IsChecked FROM(SELECT * FROM vwGISGMPCharge WHERE BillBillDate BETWEEN {{0}} AND {{1}} AND ({{2}} IS NULL OR Inspectorate_Id = {{2}}) AND IsSended = 0 {payedFilter}{search}) t) t WHERE 1 = 1 {customSearch}";
                 }
                 else
                 {
-                    sss = $@"SELECT * FROM(SELECT *, CAST(0 AS BIT) AS IsChecked FROM(SELECT * FROM vwGISGMPCharge WHERE BillBillDate BETWEEN {{0}} AND {{1}} AND ({{2}} IS NULL OR Inspectorate_Id = {{2}}) {isNotPayedSss}{search}) t) t WHERE 1 = 1 {customSearch}";
+                    query = $@"SELECT * FROM(SELECT *, CAST(0 AS BIT) AS IsChecked FROM(SELECT * FROM vwGISGMPCharge WHERE BillBillDate BETWEEN {{0}} AND {{1}} AND ({{2}} IS NULL OR Inspectorate_Id = {{2}}) {payedFilter}{search}) t) t WHERE 1 = 1 {customSearch}";
                 }
                 count = _unitOfWork.ExecuteQuery<GISGMPChargeTotalCounter>($@"SELECT COUNT(*) as Count, CAST (SUM(BillTotalAmountMoney) AS decimal) as BillTotalAmountMoney, CAST (SUM(UsedAmountMoney) AS decimal) as UsedAmountMoney,
-                                                                            CAST(SUM(RefundAmount) AS decimal ) as RefundAmount FROM ({sss}) t"
+                                                                            CAST(SUM(RefundAmount) AS decimal ) as RefundAmount FROM ({query}) t"
                   , startDate, endDate, inspectorateId).First();
-                return _unitOfWork.ExecuteQuery<GISGMPChargeView>(AbstractDAO<GISGMPChargeView>.GetPaging(sss,
+                return _unitOfWork.ExecuteQuery<GISGMPChargeView>(AbstractDAO<GISGMPChargeView>.GetPaging(query,
                   start, limit, sort), startDate, endDate, inspectorateId).ToList();
             }
             catch (Exception ex)

@@ -52,38 +52,38 @@ namespace IS.DaldeNia.DAL.GISGMP
         {
              startDate = DateHelper.StartOfDay(startDate);
             endDate = DateHelper.EndOfDay(endDate);
-                string isNotPayedSss = string.Empty;
-                 string sss = string.Empty; 
+                string payedFilter = string.Empty;
+                 string query = string.Empty; 
                  if (isNotPayed)
                  {
-                     isNotPayedSss = " AND (QuittanceStatusText IS NULL OR (QuittanceStatusText <> 'Сквитировано' AND QuittanceStatusText <> 'Сквитировано с отсутствующим в системе платежом')) ";
+                     payedFilter = " AND (QuittanceStatusText IS NULL OR (QuittanceStatusText <> 'Сквитировано' AND QuittanceStatusText <> 'Сквитировано с отсутствующим в системе платежом')) ";
                  }
             if (selectedItemsId != null && selectedItemsId.Count > 0)
             {
                 string joinedSelectedItems = String.Join(",", selectedItemsId);
                 if (isNotSended)
                 {
-                     sss = $@"SELECT Id FROM (
-                                SELECT * FROM(SELECT *, CAST(CASE WHEN Id IN ({joinedSelectedItems})THEN 1 ELSE 0 END AS BIT ) AS IsChecked FROM(SELECT * FROM vwGISGMPCharge WHERE BillBillDate BETWEEN {{0}} AND {{1}} AND ({{2}} IS NULL OR Inspectorate_Id = {{2}}) AND IsSended = 0 {isNotPayedSss}{search}) t) t WHERE 1 = 1 {customSearch}) t";
+                     query = $@"SELECT Id FROM (
+                                SELECT * FROM(SELECT *, CAST(CASE WHEN Id IN ({joinedSelectedItems})THEN 1 ELSE 0 END AS BIT ) AS IsChecked FROM(SELECT * FROM vwGISGMPCharge WHERE BillBillDate BETWEEN {{0}} AND {{1}} AND ({{2}} IS NULL OR Inspectorate_Id = {{2}}) AND IsSended = 0 {payedFilter}{search}) t) t WHERE 1 = 1 {customSearch}) t";
                 }
                 else
                 {
-                     sss = $@"SELECT Id FROM (
-                                SELECT * FROM(SELECT *, CAST(CASE WHEN Id IN ({joinedSelectedItems})THEN 1 ELSE 0 END AS BIT ) AS IsChecked FROM(SELECT * FROM vwGISGMPCharge WHERE BillBillDate BETWEEN {{0}} AND {{1}} AND ({{2}} IS NULL OR Inspectorate_Id = {{2}}) {isNotPayedSss}{search}) t) t WHERE 1 = 1 {customSearch}) t";
+                     query = $@"SELECT Id FROM (
+                                SELECT * FROM(SELECT *, CAST(CASE WHEN Id IN ({joinedSelectedItems})THEN 1 ELSE 0 END AS BIT ) AS IsChecked FROM(SELECT * FROM vwGISGMPCharge WHERE BillBillDate BETWEEN {{0}} AND {{1}} AND ({{2}} IS NULL OR Inspectorate_Id = {{2}}) {payedFilter}{search}) t) t WHERE 1 = 1 {customSearch}) t";
                 }
             }
             else if (isNotSended)
             { 
-                sss = $@"SELECT Id FROM (
-                                SELECT * FROM(SELECT *, CAST(0 AS BIT) AS IsChecked FROM(SELECT * FROM vwGISGMPCharge WHERE BillBillDate BETWEEN {{0}} AND {{1}} AND ({{2}} IS NULL OR Inspectorate_Id = {{2}}) AND IsSended = 0 {isNotPayedSss}{search}) t) t WHERE 1 = 1 {customSearch}) t";
+                query = $@"SELECT Id FROM (
+                                SELECT * FROM(SELECT *, CAST(0 AS BIT) AS IsChecked FROM(SELECT * FROM vwGISGMPCharge WHERE BillBillDate BETWEEN {{0}} AND {{1}} AND ({{2}} IS NULL OR Inspectorate_Id = {{2}}) AND IsSended = 0 {payedFilter}{search}) t) t WHERE 1 = 1 {customSearch}) t";
             }
             else
             {
-                sss = $@"SELECT Id FROM (
-                                SELECT * FROM(SELECT *, CAST(0 AS BIT) AS IsChecked FROM(SELECT * FROM vwGISGMPCharge WHERE BillBillDate BETWEEN {{0}} AND {{1}} AND ({{2}} IS NULL OR Inspectorate_Id = {{2}}) {isNotPayedSss}{search}) t) t WHERE 1 = 1 {customSearch}) t";
+                query = $@"SELECT Id FROM (
+                                SELECT * FROM(SELECT *, CAST(0 AS BIT) AS IsChecked FROM(SELECT * FROM vwGISGMPCharge WHERE BillBillDate BETWEEN {{0}} AND {{1}} AND ({{2}} IS NULL OR Inspectorate_Id = {{2}}) {payedFilter}{search}) t) t WHERE 1 = 1 {customSearch}) t";
             }
 
-            return _unitOfWork.ExecuteQuery<long>(sss,
+            return _unitOfWork.ExecuteQuery<long>(query,
             startDate, endDate, inspectorateId).ToList();
 
         }
@@ -118,24 +118,24 @@ namespace IS.DaldeNia.DAL.GISGMP
                 startDate = DateHelper.StartOfDay(startDate ?? new DateTime(1970, 1, 1));
                 endDate = DateHelper.EndOfDay(endDate ?? DateTime.Now);
 
-                string sss  = "SELECT * FROM vwGISGMPCharge WHERE  PersonNumber = {0} AND BillBillDate BETWEEN {1} AND {2}";
+                string query  = "SELECT * FROM vwGISGMPCharge WHERE  PersonNumber = {0} AND BillBillDate BETWEEN {1} AND {2}";
                 if(!string.IsNullOrWhiteSpace(search))
-                sss += search;
+                query += search;
 
                 if (selectedItemsId != null && selectedItemsId.Count > 0)
                 {
-                    sss = $@"SELECT * FROM(SELECT CAST(CASE WHEN Id IN ({string.Join(",", selectedItemsId)})THEN 1 ELSE 0 END AS BIT ) AS IsChecked , * FROM({sss}) t) t WHERE 1 = 1 {customSearch}";
+                    query = $@"SELECT * FROM(SELECT CAST(CASE WHEN Id IN ({string.Join(",", selectedItemsId)})THEN 1 ELSE 0 END AS BIT ) AS IsChecked , * FROM({query}) t) t WHERE 1 = 1 {customSearch}";
                 }
                 else
                 {
-                    sss = $@"SELECT * FROM(SELECT CAST(0 AS BIT) AS IsChecked , * FROM({sss}) t) t WHERE 1 = 1 {customSearch}";
+                    query = $@"SELECT * FROM(SELECT CAST(0 AS BIT) AS IsChecked , * FROM({query}) t) t WHERE 1 = 1 {customSearch}";
                 }
                 
                 count = _unitOfWork.ExecuteQuery<GISGMPChargeTotalCounter>($@"SELECT COUNT(*) as Count, SUM(BillTotalAmountMoney) as BillTotalAmountMoney ,SUM(UsedAmountMoney) as  UsedAmountMoney ,
-SUM(RefundAmount) as  RefundAmount  FROM ({sss}) t",
+SUM(RefundAmount) as  RefundAmount  FROM ({query}) t",
               personNumber, startDate, endDate).First();
 
-                return _unitOfWork.ExecuteQuery<GISGMPChargeView>(AbstractDAO<GISGMPCharge>.GetPaging(sss,
+                return _unitOfWork.ExecuteQuery<GISGMPChargeView>(AbstractDAO<GISGMPCharge>.GetPaging(query,
                   start, limit, sort), personNumber, startDate, endDate).ToList();
             }
             catch (Exception ex)
@@ -153,19 +153,19 @@ SUM(RefundAmount) as  RefundAmount  FROM ({sss}) t",
         /// <returns></returns>
         public List<long> GetIdSelectItemForCurrentPerson(List<long> selectedItemsId, long personNumber, string search, string customSearch, string typeSelect)
         {
-            string sss = string.Empty;
+            string query = string.Empty;
             if (selectedItemsId != null && selectedItemsId.Count > 0)
             {
                 string joinedSelectedItems = String.Join(",", selectedItemsId);
                 if (typeSelect == "selectOnlyNotPayed")
                 {
-                    sss = $@"SELECT Id FROM (
+                    query = $@"SELECT Id FROM (
                                 SELECT * FROM(
                                     SELECT CAST(CASE WHEN Id IN ({joinedSelectedItems})THEN 1 ELSE 0 END AS BIT ) AS IsChecked, * FROM(SELECT * FROM vwGISGMPCharge WHERE PersonNumber = {{0}} AND UsedAmount = 0 AND (QuittanceStatusText IS NULL OR QuittanceStatusText !='Сквитировано'){search}) t) t WHERE 1 = 1 {customSearch} ) t";
                 }
                 else
                 {
-                    sss = $@"SELECT Id FROM (
+                    query = $@"SELECT Id FROM (
                                 SELECT * FROM(
                                     SELECT CAST(CASE WHEN Id IN ({joinedSelectedItems})THEN 1 ELSE 0 END AS BIT ) AS IsChecked, * FROM(SELECT * FROM vwGISGMPCharge WHERE PersonNumber = {{0}} {search}) t) t WHERE 1 = 1 {customSearch} ) t";
                 }
@@ -174,14 +174,14 @@ SUM(RefundAmount) as  RefundAmount  FROM ({sss}) t",
             {
                 if (typeSelect == "selectOnlyNotPayed")
                 {
-                    sss = $@"SELECT Id FROM (SELECT * FROM(SELECT CAST(0 AS BIT) AS IsChecked, * FROM(SELECT * FROM vwGISGMPCharge WHERE PersonNumber = {{0}} AND UsedAmount = 0 AND (QuittanceStatusText IS NULL OR QuittanceStatusText !='Сквитировано') {search}) t) t WHERE 1 = 1 {customSearch} ) t";
+                    query = $@"SELECT Id FROM (SELECT * FROM(SELECT CAST(0 AS BIT) AS IsChecked, * FROM(SELECT * FROM vwGISGMPCharge WHERE PersonNumber = {{0}} AND UsedAmount = 0 AND (QuittanceStatusText IS NULL OR QuittanceStatusText !='Сквитировано') {search}) t) t WHERE 1 = 1 {customSearch} ) t";
                 }
                 else
                 {
-                    sss = $@"SELECT Id FROM (SELECT * FROM(SELECT CAST(0 AS BIT) AS IsChecked, * FROM(SELECT * FROM vwGISGMPCharge WHERE PersonNumber = {{0}} {search}) t) t WHERE 1 = 1 {customSearch} ) t";
+                    query = $@"SELECT Id FROM (SELECT * FROM(SELECT CAST(0 AS BIT) AS IsChecked, * FROM(SELECT * FROM vwGISGMPCharge WHERE PersonNumber = {{0}} {search}) t) t WHERE 1 = 1 {customSearch} ) t";
                 }
             }
-            return _unitOfWork.ExecuteQuery<long>(sss, personNumber).ToList();
+            return _unitOfWork.ExecuteQuery<long>(query, personNumber).ToList();
         }
 
         public List<GISGMPChargeView> GetWithPagingForAdministrativeViolation(DateTime startDate,
@@ -197,22 +197,22 @@ SUM(RefundAmount) as  RefundAmount  FROM ({sss}) t",
         {
             startDate = DateHelper.StartOfDay(startDate);
             endDate = DateHelper.EndOfDay(endDate);
-                string isNotPayedSss = string.Empty;
-                string sss = string.Empty;
+                string payedFilter = string.Empty;
+                string query = string.Empty;
             if (isNotPayed)
-                isNotPayedSss = " AND (UsedAmount = 0 AND ISNULL(QuittanceStatus, 2) <> 0) ";
+                payedFilter = " AND (UsedAmount = 0 AND ISNULL(QuittanceStatus, 2) <> 0) ";
 
             if (isNotSended)
-                    sss = "SELECT * FROM vwGISGMPCharge WHERE BillBillDate BETWEEN {0} AND {1} AND ({2} IS NULL OR Person_Id = {2}) AND ISNULL(Operation_Id, 0) = 0 AND IsSended = 0"
-                        + isNotPayedSss + search;
+                    query = "SELECT * FROM vwGISGMPCharge WHERE BillBillDate BETWEEN {0} AND {1} AND ({2} IS NULL OR Person_Id = {2}) AND ISNULL(Operation_Id, 0) = 0 AND IsSended = 0"
+                        + payedFilter + search;
             else
-                    sss = "SELECT * FROM vwGISGMPCharge WHERE BillBillDate BETWEEN {0} AND {1} AND ({2} IS NULL OR Person_Id = {2}) AND ISNULL(Operation_Id, 0) = 0"
-                        + isNotPayedSss + search;
+                    query = "SELECT * FROM vwGISGMPCharge WHERE BillBillDate BETWEEN {0} AND {1} AND ({2} IS NULL OR Person_Id = {2}) AND ISNULL(Operation_Id, 0) = 0"
+                        + payedFilter + search;
 
             count = _unitOfWork.ExecuteQuery<int>(
-                 string.Concat("SELECT COUNT(*) FROM (", sss, ") t"),
+                 string.Concat("SELECT COUNT(*) FROM (", query, ") t"),
                  startDate, endDate, personId).First();
-            return _unitOfWork.ExecuteQuery<GISGMPChargeView>(AbstractDAO<GISGMPCharge>.GetPaging(sss,
+            return _unitOfWork.ExecuteQuery<GISGMPChargeView>(AbstractDAO<GISGMPCharge>.GetPaging(query,
                 start, limit, sort), startDate, endDate, personId).ToList();
         }
     }
