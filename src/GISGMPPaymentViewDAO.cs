@@ -154,25 +154,25 @@ namespace IS.DaldeNia.DAL.GISGMP
             startDate = startDate.StartOfDay();
             endDate = endDate.EndOfDay();
 
-            string okt = @"SELECT CAST(CASE WHEN pd.Id IS NULL THEN 0 ELSE 1 END AS bit) AS IsExistPaymentDocument, vwpg.* FROM vwGISGMPPayment vwpg LEFT JOIN vwAllPayment pd ON vwpg.PaymentTypePaymentIdentificationDataTypeSystemIdentifier = pd.GISGMPPaymentId WHERE PaymentTypePaymentDate BETWEEN {0} AND {1} ";
-            okt += GetOKTMOFilter(listOKTMO, "vwpg.");
+            string query = @"SELECT CAST(CASE WHEN pd.Id IS NULL THEN 0 ELSE 1 END AS bit) AS IsExistPaymentDocument, vwpg.* FROM vwGISGMPPayment vwpg LEFT JOIN vwAllPayment pd ON vwpg.PaymentTypePaymentIdentificationDataTypeSystemIdentifier = pd.GISGMPPaymentId WHERE PaymentTypePaymentDate BETWEEN {0} AND {1} ";
+            query += GetOKTMOFilter(listOKTMO, "vwpg.");
 
             if (!string.IsNullOrWhiteSpace(search))
             {
-                okt = "SELECT * FROM(" + okt + ") t1 WHERE 1 = 1 " + search;
+                query = "SELECT * FROM(" + query + ") t1 WHERE 1 = 1 " + search;
             }
 
             if (selectedItemId == null || selectedItemId.Count == 0)
             {
-                okt = "SELECT * FROM(SELECT CAST(0 AS BIT) AS IsChecked , * FROM(" + okt + ") t) t WHERE 1 = 1 " + customSearch;
+                query = "SELECT * FROM(SELECT CAST(0 AS BIT) AS IsChecked , * FROM(" + query + ") t) t WHERE 1 = 1 " + customSearch;
             }
             else
             {
                 var selectedItemsString = string.Join(",", selectedItemId);
-                okt = "SELECT * FROM(SELECT CAST(CASE WHEN Id IN (" + selectedItemsString + ")THEN 1 ELSE 0 END AS BIT ) AS IsChecked , * FROM(" + okt + ") t) t WHERE 1 = 1 " + customSearch;
+                query = "SELECT * FROM(SELECT CAST(CASE WHEN Id IN (" + selectedItemsString + ")THEN 1 ELSE 0 END AS BIT ) AS IsChecked , * FROM(" + query + ") t) t WHERE 1 = 1 " + customSearch;
             }
 
-            return _unitOfWork.BuildQueryString(okt, startDate, endDate);
+            return _unitOfWork.BuildQueryString(query, startDate, endDate);
         }
 
         /// <summary>
@@ -421,8 +421,8 @@ namespace IS.DaldeNia.DAL.GISGMP
 
             if (selectedItemsId != null && selectedItemsId.Count > 0)
             {
-                var slectedItemsString = string.Join(",", selectedItemsId);
-                query = "SELECT Id FROM(SELECT * FROM(SELECT CAST(CASE WHEN Id IN (" + slectedItemsString + ")THEN 1 ELSE 0 END AS BIT ) AS IsChecked , * FROM(" + query + ") t) t WHERE 1 = 1 " + customSearch + ") t";
+                var selectedItemsString = string.Join(",", selectedItemsId);
+                query = "SELECT Id FROM(SELECT * FROM(SELECT CAST(CASE WHEN Id IN (" + selectedItemsString + ")THEN 1 ELSE 0 END AS BIT ) AS IsChecked , * FROM(" + query + ") t) t WHERE 1 = 1 " + customSearch + ") t";
             }
             else
             {
@@ -443,20 +443,20 @@ namespace IS.DaldeNia.DAL.GISGMP
             if (listOKTMO != null && listOKTMO.Count() > 0)
             {
                 oktFilter = " AND " + nameTable + "OKATO IN (";
-                string tmp = string.Empty;
+                string codes = string.Empty;
                 foreach (var oktmo in listOKTMO)
                 {
                     var code = (oktmo.Code ?? string.Empty).Replace("'", "''");
-                    if (string.IsNullOrWhiteSpace(tmp))
+                    if (string.IsNullOrWhiteSpace(codes))
                     {
-                        tmp = "'" + code + "'";
+                        codes = "'" + code + "'";
                     }
                     else
                     {
-                        tmp += ",'" + code + "'";
+                        codes += ",'" + code + "'";
                     }
                 }
-                oktFilter += tmp + ") ";
+                oktFilter += codes + ") ";
             }
             return oktFilter;
         }
@@ -477,12 +477,7 @@ namespace IS.DaldeNia.DAL.GISGMP
         /// <param name="personNumber">Id нарушителя</param>
         public List<GISGMPPaymentView> GetAllPaymentViewByPersonNumber(long personNumber)
         {
-            var results = _unitOfWork.ExecuteQuery<GISGMPPaymentView>("SELECT * FROM vwGISGMPPayment p WHERE p.PersonNumber = {0}", personNumber).ToList();
-            List<GISGMPPaymentView> paymentDocs = new List<GISGMPPaymentView>();
-
-            paymentDocs.AddRange(results);
-
-            return paymentDocs;
+            return _unitOfWork.ExecuteQuery<GISGMPPaymentView>("SELECT * FROM vwGISGMPPayment p WHERE p.PersonNumber = {0}", personNumber).ToList();
         }
         /// <summary>
         /// Реестр учета администраивных штрафов, без строгого ПЗ
