@@ -367,16 +367,16 @@ namespace IS.DaldeNia.DAL.GISGMP
                                                     // failure is reported with the application
                                                     // identifier.
                                                     pguIdNumber = Convert.ToInt64(statement.PguId);
-                                                    var billsBySatement = new GISGMPChargeViewDAO(uow).GetByPguId(statement.PguId);
-                                                    var sometype = "";
+                                                    var billsByStatement = new GISGMPChargeViewDAO(uow).GetByPguId(statement.PguId);
+                                                    var uin = "";
                                                     // With no charge for the application, the UIN part
                                                     // is left empty and the value ends with "#".
-                                                    if (billsBySatement.Count > 0)
+                                                    if (billsByStatement.Count > 0)
                                                     {
-                                                        sometype = billsBySatement.First().BillSupplierBillID;
+                                                        uin = billsByStatement.First().BillSupplierBillID;
                                                     }
                                                     //берем  УИН
-                                                    toUidFormat = statement.RequestId + "#" + sometype;
+                                                    toUidFormat = statement.RequestId + "#" + uin;
                                                 }
                                                 catch (Exception ex)
                                                 {
@@ -448,14 +448,14 @@ namespace IS.DaldeNia.DAL.GISGMP
                                                 try
                                                 {
                                                     pguIdNumber = Convert.ToInt64(statement.PguId);
-                                                    var billsBySatement = new GISGMPChargeViewDAO(uow).GetByPguId(statement.PguId);
-                                                    var sometype = "";
-                                                    if (billsBySatement.Count > 0)
+                                                    var billsByStatement = new GISGMPChargeViewDAO(uow).GetByPguId(statement.PguId);
+                                                    var uin = "";
+                                                    if (billsByStatement.Count > 0)
                                                     {
-                                                        sometype = billsBySatement.First().BillSupplierBillID;
+                                                        uin = billsByStatement.First().BillSupplierBillID;
                                                     }
                                                     //берем  УИН
-                                                    toUidFormat = statement.RequestId + "#" + sometype;
+                                                    toUidFormat = statement.RequestId + "#" + uin;
                                                 }
                                                 catch (Exception ex)
                                                 {
@@ -488,13 +488,13 @@ namespace IS.DaldeNia.DAL.GISGMP
                             // Regions 44 and 47 record the status under the inspector configured
                             // in the region option, not under the current user. The option value
                             // must parse as a number and name an existing inspector.
-                            var inspectorRepeated = new RegionOptionDAO(uow).Get(RegionOption.RegionOptions.InspectorForEditingStatementStatus);
-                            var inspector1 = new InspectorDAO(uow).GetById(Convert.ToInt64(inspectorRepeated.ValueData));
+                            var inspectorOption = new RegionOptionDAO(uow).Get(RegionOption.RegionOptions.InspectorForEditingStatementStatus);
+                            var inspectorForEditingStatementStatus = new InspectorDAO(uow).GetById(Convert.ToInt64(inspectorOption.ValueData));
 
                             EPGUStatementStatusType statusTypePGU = new EPGUStatementStatusTypeDAO(uow).GetById(EPGUStatementStatusType.EPGUStatementStatusTypes.WaitForPaymentPGU);
                             EPGUStatementStatus statusPgu = new EPGUStatementStatus
                             {
-                                Inspector = inspector1.Id,
+                                Inspector = inspectorForEditingStatementStatus.Id,
                                 Object_Id = statement.PguId,
                                 StatusChangeDate = DateTime.Now,
                                 StatusCode = statusTypePGU.Id
@@ -524,21 +524,21 @@ namespace IS.DaldeNia.DAL.GISGMP
                                                     // The application is identified only through the
                                                     // composite string.
                                                     pguIdNumber = 0;
-                                                    var billsBySatement = new GISGMPChargeViewDAO(uow).GetByPguId(statement.PguId);
-                                                    var sometype = "";
-                                                    if (billsBySatement.Count > 0)
+                                                    var billsByStatement = new GISGMPChargeViewDAO(uow).GetByPguId(statement.PguId);
+                                                    var uin = "";
+                                                    if (billsByStatement.Count > 0)
                                                     {
-                                                        sometype = billsBySatement.First().BillSupplierBillID;
+                                                        uin = billsByStatement.First().BillSupplierBillID;
                                                     }
                                                     //берем  УИН
-                                                    toUidFormat = statement.PguId + "#" + statement.ServiceCode + "#" + sometype;
+                                                    toUidFormat = statement.PguId + "#" + statement.ServiceCode + "#" + uin;
                                                 }
                                                 catch (Exception ex)
                                                 {
                                                     throw new ApplicationException(string.Format("Не удается преобразовать идентификатор заявки в число: {0}, {1}", statement.PguId, ex.Message));
                                                 }
 
-                                                string soapMessage = taltatorOrderService.SetStatus(toUidFormat, pguIdNumber, 8, "Ожидает оплаты", inspector1.FullName, false, null);
+                                                string soapMessage = taltatorOrderService.SetStatus(toUidFormat, pguIdNumber, 8, "Ожидает оплаты", inspectorForEditingStatementStatus.FullName, false, null);
                                                 if (soapMessage != null)
                                                     throw new ApplicationException(soapMessage);
                                             }
@@ -557,13 +557,13 @@ namespace IS.DaldeNia.DAL.GISGMP
                         else if (Current.RegionCode == 47)
                         {
                             #region 8 - Ожидание поступления платы в ПГУ
-                            var inspectorRepeated = new RegionOptionDAO(uow).Get(RegionOption.RegionOptions.InspectorForEditingStatementStatus);
-                            var inspector1 = new InspectorDAO(uow).GetById(Convert.ToInt64(inspectorRepeated.ValueData));
+                            var inspectorOption = new RegionOptionDAO(uow).Get(RegionOption.RegionOptions.InspectorForEditingStatementStatus);
+                            var inspectorForEditingStatementStatus = new InspectorDAO(uow).GetById(Convert.ToInt64(inspectorOption.ValueData));
 
                             EPGUStatementStatusType statusTypePGU = new EPGUStatementStatusTypeDAO(uow).GetById(EPGUStatementStatusType.EPGUStatementStatusTypes.WaitForPaymentPGU);
                             EPGUStatementStatus statusPgu = new EPGUStatementStatus
                             {
-                                Inspector = inspector1.Id,
+                                Inspector = inspectorForEditingStatementStatus.Id,
                                 Object_Id = statement.PguId,
                                 StatusChangeDate = DateTime.Now,
                                 StatusCode = statusTypePGU.Id
@@ -590,21 +590,21 @@ namespace IS.DaldeNia.DAL.GISGMP
                                                 try
                                                 {
                                                     pguIdNumber = 0;
-                                                    var billsBySatement = new GISGMPChargeViewDAO(uow).GetByPguId(statement.PguId);
-                                                    var sometype = "";
-                                                    if (billsBySatement.Count > 0)
+                                                    var billsByStatement = new GISGMPChargeViewDAO(uow).GetByPguId(statement.PguId);
+                                                    var uin = "";
+                                                    if (billsByStatement.Count > 0)
                                                     {
-                                                        sometype = billsBySatement.First().BillSupplierBillID;
+                                                        uin = billsByStatement.First().BillSupplierBillID;
                                                     }
                                                     //берем  УИН
-                                                    toUidFormat = statement.PguId + "#" + statement.ServiceCode + "#" + sometype;
+                                                    toUidFormat = statement.PguId + "#" + statement.ServiceCode + "#" + uin;
                                                 }
                                                 catch (Exception ex)
                                                 {
                                                     throw new ApplicationException(string.Format("Не удается преобразовать идентификатор заявки в число: {0}, {1}", statement.PguId, ex.Message));
                                                 }
 
-                                                string soapMessage = taltatorOrderService.SetStatus(toUidFormat, pguIdNumber, 8, "Ожидает оплаты", inspector1.FullName, false, null);
+                                                string soapMessage = taltatorOrderService.SetStatus(toUidFormat, pguIdNumber, 8, "Ожидает оплаты", inspectorForEditingStatementStatus.FullName, false, null);
                                                 if (soapMessage != null)
                                                     throw new ApplicationException(soapMessage);
                                             }
@@ -757,13 +757,13 @@ namespace IS.DaldeNia.DAL.GISGMP
 
                                 if (isSendedStatus)
                                 {
-                                    var inspectorRepeated = new RegionOptionDAO(uow).Get(RegionOption.RegionOptions.InspectorForEditingStatementStatus);
-                                    var inspector1 = new InspectorDAO(uow).GetById(Convert.ToInt64(inspectorRepeated.ValueData));
+                                    var inspectorOption = new RegionOptionDAO(uow).Get(RegionOption.RegionOptions.InspectorForEditingStatementStatus);
+                                    var inspectorForEditingStatementStatus = new InspectorDAO(uow).GetById(Convert.ToInt64(inspectorOption.ValueData));
 
                                     EPGUStatementStatusType statusTypePGU = new EPGUStatementStatusTypeDAO(uow).GetById(EPGUStatementStatusType.EPGUStatementStatusTypes.WaitForPaymentPGU);
                                     EPGUStatementStatus statusPgu = new EPGUStatementStatus
                                     {
-                                        Inspector = inspector1.Id,
+                                        Inspector = inspectorForEditingStatementStatus.Id,
                                         Object_Id = statement.PguId,
                                         StatusChangeDate = DateTime.Now,
                                         StatusCode = statusTypePGU.Id
@@ -806,32 +806,32 @@ namespace IS.DaldeNia.DAL.GISGMP
                                                         // message.
                                                         if (receivedUINs.Count() == 1)
                                                         {
-                                                            soapMessage = taltatorOrderService.SetStatus(toUidFormat, pguIdNumber, 8, "Ожидает оплаты", inspector1.FullName, false, null);
+                                                            soapMessage = taltatorOrderService.SetStatus(toUidFormat, pguIdNumber, 8, "Ожидает оплаты", inspectorForEditingStatementStatus.FullName, false, null);
 
                                                         }
                                                         else
                                                         {
                                                             string msg = "Ожидает оплаты";
-                                                            EPGUCarRegistrationStatement statement2 = new EPGUCarRegistrationStatementDAO(uow).GetByPguId(statement.PguId);
+                                                            EPGUCarRegistrationStatement carRegistrationStatement = new EPGUCarRegistrationStatementDAO(uow).GetByPguId(statement.PguId);
                                                             // The charge with Money 300 is placed in the fee
                                                             // line and the other charge in the duty line. If
                                                             // neither is 300, or the application is not a car
                                                             // registration with IsTO, the plain text is sent.
-                                                            if (statement2 != null && statement2.IsTO == true && charge.Money == 300)
+                                                            if (carRegistrationStatement != null && carRegistrationStatement.IsTO == true && charge.Money == 300)
                                                             {
                                                                 msg = String.Format("Оплатите госпошлину и сбор за оказание услуги:{0}" +
                                                                                     "Госпошлина {1} руб. <a href=\"https://www.gosuslugi.ru/payment/{2}\" > Оплатить госпошлину </a> {3}" +
                                                                                     "Сбор {4} руб. <a href=\"https://www.gosuslugi.ru/payment/{5}\">Оплатить сбор</a>",
                                                                                         Environment.NewLine, charge2.Money, charge2.BillSupplierBillID, Environment.NewLine, charge.Money, charge.BillSupplierBillID);
                                                             }
-                                                            else if (statement2 != null && statement2.IsTO == true && charge2.Money == 300)
+                                                            else if (carRegistrationStatement != null && carRegistrationStatement.IsTO == true && charge2.Money == 300)
                                                             {
                                                                 msg = String.Format("Оплатите госпошлину и сбор за оказание услуги:{0}" +
                                                                                     "Госпошлина {1} руб. <a href=\"https://www.gosuslugi.ru/payment/{2}\" > Оплатить госпошлину </a> {3}" +
                                                                                     "Сбор {4} руб. <a href=\"https://www.gosuslugi.ru/payment/{5}\">Оплатить сбор</a>",
                                                                                         Environment.NewLine, charge.Money, charge.BillSupplierBillID, Environment.NewLine, charge2.Money, charge2.BillSupplierBillID);
                                                             }
-                                                            soapMessage = taltatorOrderService.SetStatus(toUidFormat, pguIdNumber, 8888, msg, inspector1.FullName, false, null);
+                                                            soapMessage = taltatorOrderService.SetStatus(toUidFormat, pguIdNumber, 8888, msg, inspectorForEditingStatementStatus.FullName, false, null);
                                                         }
                                                         
 
@@ -855,8 +855,8 @@ namespace IS.DaldeNia.DAL.GISGMP
                             if (Current.RegionCode == 2)
                             {
                                 #region 8 - Ожидание поступления платы в ПГУ
-                                var inspectorRepeated = new RegionOptionDAO(uow).Get(RegionOption.RegionOptions.InspectorForEditingStatementStatus);
-                                var inspectorForEditingStatementStatus = new InspectorDAO(uow).GetById(Convert.ToInt64(inspectorRepeated.ValueData));
+                                var inspectorOption = new RegionOptionDAO(uow).Get(RegionOption.RegionOptions.InspectorForEditingStatementStatus);
+                                var inspectorForEditingStatementStatus = new InspectorDAO(uow).GetById(Convert.ToInt64(inspectorOption.ValueData));
 
                                 EPGUStatementStatusType statusTypePGU = new EPGUStatementStatusTypeDAO(uow).GetById(EPGUStatementStatusType.EPGUStatementStatusTypes.WaitForPaymentPGU);
                                 EPGUStatementStatus statusPgu = new EPGUStatementStatus
@@ -918,8 +918,8 @@ namespace IS.DaldeNia.DAL.GISGMP
                             if (Current.RegionCode == 29)
                             {
                                 #region 8 - Ожидание поступления платы в ПГУ
-                                var inspectorRepeated = new RegionOptionDAO(uow).Get(RegionOption.RegionOptions.InspectorForEditingStatementStatus);
-                                var inspectorForEditingStatementStatus = new InspectorDAO(uow).GetById(Convert.ToInt64(inspectorRepeated.ValueData));
+                                var inspectorOption = new RegionOptionDAO(uow).Get(RegionOption.RegionOptions.InspectorForEditingStatementStatus);
+                                var inspectorForEditingStatementStatus = new InspectorDAO(uow).GetById(Convert.ToInt64(inspectorOption.ValueData));
 
                                 EPGUStatementStatusType statusTypePGU = new EPGUStatementStatusTypeDAO(uow).GetById(EPGUStatementStatusType.EPGUStatementStatusTypes.WaitForPaymentPGU);
                                 EPGUStatementStatus statusPgu = new EPGUStatementStatus
@@ -1053,12 +1053,12 @@ namespace IS.DaldeNia.DAL.GISGMP
             var newSchemeOfChangeStatus = GISGMPHelper.VersionCheckingForNewChangeScheme(gisGmpVersion);
             // The comparison is with the last successful send of the same UIN. A charge never sent
             // successfully counts as unchanged.
-            var charageHasBeenChanged = CheckChange(gisgmpCharge);
+            var chargeHasBeenChanged = CheckChange(gisgmpCharge);
 
             if (newSchemeOfChangeStatus)
             {
                 //для версии шлюза от 1.16.7
-                if (charageHasBeenChanged)
+                if (chargeHasBeenChanged)
                 {
                     // On the new scheme, a changed charge becomes "2" when it is "1". It also
                     // becomes "2" when it is "4" and either is unsent after an old "3", or is sent
@@ -1086,7 +1086,7 @@ namespace IS.DaldeNia.DAL.GISGMP
 
                 // The charge stays marked as sent only if the status did not move, it was already
                 // sent and nothing changed. Any other outcome queues it for sending again.
-                gisgmpCharge.IsSended = oldChangeStatus == gisgmpCharge.ChangeStatus && gisgmpCharge.IsSended && charageHasBeenChanged == false;
+                gisgmpCharge.IsSended = oldChangeStatus == gisgmpCharge.ChangeStatus && gisgmpCharge.IsSended && chargeHasBeenChanged == false;
                 gisgmpCharge.ChangeDate = DateTime.Now;
             }
             else
@@ -1443,22 +1443,22 @@ namespace IS.DaldeNia.DAL.GISGMP
                 if (statement.PhysicalCitizenship != null)
                     citizenship = (int)statement.PhysicalCitizenship;
 
-                var phisicalIdentifierDocument = GISGMPHelper.GetPhysicalIdentifierDocument(
+                var physicalIdentifierDocument = GISGMPHelper.GetPhysicalIdentifierDocument(
                      statement.PhysicalIdentityDocumentNumber,
                      (int)statement.PhysicalIdentityDocumentType,
                      citizenship, sVersion);
 
                 // GetByCode must find the document type. The name is read before the
                 // empty-identifier check, so an unknown code throws at this point.
-                var DocTypeName = new IdentityDocumentTypeDAO(_unitOfWork).GetByCode((int)statement.PhysicalIdentityDocumentType).Name;
+                var docTypeName = new IdentityDocumentTypeDAO(_unitOfWork).GetByCode((int)statement.PhysicalIdentityDocumentType).Name;
 
-                if (string.IsNullOrWhiteSpace(phisicalIdentifierDocument))
+                if (string.IsNullOrWhiteSpace(physicalIdentifierDocument))
                 {
-                    throw new ApplicationException("Не удалось сформировать идентификатор ФЛ по документу, удостоверяющего личность! " + DocTypeName + " не найден в справочнике документов, допустимых к использованию при формировании идентификатора плательщика ФЛ в ГИС ГМП!");
+                    throw new ApplicationException("Не удалось сформировать идентификатор ФЛ по документу, удостоверяющего личность! " + docTypeName + " не найден в справочнике документов, допустимых к использованию при формировании идентификатора плательщика ФЛ в ГИС ГМП!");
                 }
 
 
-                charge.UnifiedPayerIdentifier = phisicalIdentifierDocument;
+                charge.UnifiedPayerIdentifier = physicalIdentifierDocument;
             }
             else
             {
