@@ -35,11 +35,11 @@ namespace IS.DaldeNia.DAL.GISGMP
             // inclusive.
             DateTime bDate = DateHelper.StartOfDay(startDate);
             DateTime eDate = DateHelper.EndOfDay(endDate);
-            string subInsp = string.Empty;
+            string oktFilter = string.Empty;
             var parameters = new List<object> { bDate, eDate };
             if (listOKTMO != null && listOKTMO.Count() > 0)
             {
-                subInsp = " AND OKATO in (";
+                oktFilter = " AND OKATO in (";
                 var strOktmoCodeList = string.Empty;
                 foreach (OKATO okato in listOKTMO)
                 {
@@ -60,11 +60,11 @@ namespace IS.DaldeNia.DAL.GISGMP
                     }
                 }
 
-                subInsp += strOktmoCodeList + ") ";
+                oktFilter += strOktmoCodeList + ") ";
             }
 
             // Dates and codes are passed as parameters, never spliced into the SQL text.
-            return _unitOfWork.ExecuteQuery<GISGMPPaymentView>("SELECT * FROM vwGISGMPPayment WHERE PaymentTypePaymentDate BETWEEN {0} AND {1}" + subInsp, parameters.ToArray()).ToList();
+            return _unitOfWork.ExecuteQuery<GISGMPPaymentView>("SELECT * FROM vwGISGMPPayment WHERE PaymentTypePaymentDate BETWEEN {0} AND {1}" + oktFilter, parameters.ToArray()).ToList();
         }
 
         /// <summary>
@@ -83,18 +83,12 @@ namespace IS.DaldeNia.DAL.GISGMP
 
         public List<GISGMPPayment> GetAllByPersonId(long personId)
         {
-            var resultList = new List<GISGMPPayment>();
-            resultList.AddRange(DbSet.Where(x => x.Person_Id == personId).ToList());
-
-            return resultList;
+            return DbSet.Where(x => x.Person_Id == personId).ToList();
         }
 
         public List<GISGMPPayment> GetAllByPersonNumber(long personNumber)
         {
-            var resultList = new List<GISGMPPayment>();
-            resultList.AddRange(DbSet.Where(x => x.Person.Number == personNumber).ToList());
-
-            return resultList;
+            return DbSet.Where(x => x.Person.Number == personNumber).ToList();
         }
 
         public List<GISGMPPayment> GetByUIP(string uip)
@@ -237,8 +231,8 @@ namespace IS.DaldeNia.DAL.GISGMP
                     using (UnitOfWork _uow = new UnitOfWork(false))
                     {
                         GISGMPPaymentDAO gdao = new GISGMPPaymentDAO(_uow);
-                        var gg = gdao.GetById(payment.Id);
-                        gg.Person_Id = person_Id;
+                        var gisgmpPayment = gdao.GetById(payment.Id);
+                        gisgmpPayment.Person_Id = person_Id;
                         _uow.SaveChanges();
                     }
                 }
@@ -446,13 +440,13 @@ namespace IS.DaldeNia.DAL.GISGMP
                 {
                     quittanceList = new SMEVAgent().RequestQuittances(beginDate, endDate);
 
-                    foreach (GISGMPQuittance quettance in quittanceList)
+                    foreach (GISGMPQuittance quittance in quittanceList)
                     {
                         using (UnitOfWork _uow = new UnitOfWork(false))
                         {
                             // Each quittance is saved in its own unit of work. A failure stops the
                             // loop, and quittances already saved stay.
-                            var result = new GISGMPQuittanceDAO(_uow).CreateGISGMPQuittance(_uow, quettance);
+                            new GISGMPQuittanceDAO(_uow).CreateGISGMPQuittance(_uow, quittance);
                             _uow.SaveChanges();
                         }
                     }
@@ -684,9 +678,9 @@ namespace IS.DaldeNia.DAL.GISGMP
 
         public List<GISGMPPayment> GetByListView(List<GISGMPPaymentView> list)
         {
-            var listlong = list.Select(x => x.Id).ToList();
+            var ids = list.Select(x => x.Id).ToList();
             // The Id list is sent as an IN list, so a very long list makes a very long query.
-            return DbSet.Where(y => listlong.Contains(y.Id)).ToList();
+            return DbSet.Where(y => ids.Contains(y.Id)).ToList();
         }
 
         /// <summary>
@@ -781,14 +775,14 @@ namespace IS.DaldeNia.DAL.GISGMP
                             Core.Data.Consts.GisGmpTypeQueryByChargeConst.Epgu);
                     }
 
-                    foreach (GISGMPCharge charra in gisgmpCharges)
+                    foreach (GISGMPCharge currentCharge in gisgmpCharges)
                     {
                         // A charge without a portal id, or without a statement, ends the whole
                         // call with 0. Charges after it are not processed.
-                        if (charra.PguId == null)
+                        if (currentCharge.PguId == null)
                             return 0;
 
-                        var statement = new EPGUStatementViewDAO(_uow).GetByPguId(charra.PguId);
+                        var statement = new EPGUStatementViewDAO(_uow).GetByPguId(currentCharge.PguId);
                         if (statement == null)
                             return 0;
 
@@ -807,7 +801,7 @@ namespace IS.DaldeNia.DAL.GISGMP
                             {
                                 // A status is set only for the quittance of this charge, and never
                                 // during the end-of-status check.
-                                if (q.SupplierBillID == charra.BillSupplierBillID && !checkEndStatusStatement)
+                                if (q.SupplierBillID == currentCharge.BillSupplierBillID && !checkEndStatusStatement)
                                 {
                                     var epgustatusdao = new EPGUStatementStatusTypeDAO(_uow);
                                     var status = epgustatusdao.GetById(88);
@@ -857,7 +851,7 @@ namespace IS.DaldeNia.DAL.GISGMP
                                                         if (new GISGMPChargeViewDAO(_uow).GetByPguId(statement.PguId)
                                                                 .Count > 0)
                                                         {
-                                                            suiChange = charra.BillSupplierBillID;
+                                                            suiChange = currentCharge.BillSupplierBillID;
                                                         }
 
                                                         // A non-numeric PguId makes this conversion throw.
@@ -901,21 +895,21 @@ namespace IS.DaldeNia.DAL.GISGMP
                                                             ? Current.Inspector.FullName
                                                             : "", false, null);
 
-                                                    var insptr = new InspectorDAO(_uow);
-                                                    var notif = new NotificationDAO(_uow);
+                                                    var inspectorDAO = new InspectorDAO(_uow);
+                                                    var notificationDAO = new NotificationDAO(_uow);
                                                     // One unread information notice is created for each
                                                     // inspector of the statement's inspectorate.
-                                                    foreach (Inspector noti in insptr.GetByInspectorateCode(statement.Inspectorate.Value))
+                                                    foreach (Inspector inspector in inspectorDAO.GetByInspectorateCode(statement.Inspectorate.Value))
                                                     {
-                                                        var noti1 = notif.Create();
-                                                        noti1.CreationDate = DateTime.Now;
-                                                        noti1.Inspector_Id = noti.Id;
-                                                        noti1.Inspectorate_Id = noti.Inspectorate_Id;
-                                                        noti1.IsRead = false;
-                                                        noti1.NotificationType_Id =
+                                                        var notification = notificationDAO.Create();
+                                                        notification.CreationDate = DateTime.Now;
+                                                        notification.Inspector_Id = inspector.Id;
+                                                        notification.Inspectorate_Id = inspector.Inspectorate_Id;
+                                                        notification.IsRead = false;
+                                                        notification.NotificationType_Id =
                                                             Platform.Core.Data.Consts.NotificationTypeConst.
                                                                 NotificationInformation;
-                                                        noti1.Text = "Начисление с UIN " + suiChange +
+                                                        notification.Text = "Начисление с UIN " + suiChange +
                                                                      " по заявлению №" + statement.PguId +
                                                                      " было оплачено";
                                                     }
@@ -968,12 +962,12 @@ namespace IS.DaldeNia.DAL.GISGMP
                             Core.Data.Consts.GisGmpTypeQueryByChargeConst.Epgu);
                     }
 
-                    foreach (GISGMPCharge charra in gisgmpCharges)
+                    foreach (GISGMPCharge currentCharge in gisgmpCharges)
                     {
-                        if (charra.PguId == null)
+                        if (currentCharge.PguId == null)
                             return 0;
 
-                        var statement = new EPGUStatementViewDAO(_uow).GetByPguId(charra.PguId);
+                        var statement = new EPGUStatementViewDAO(_uow).GetByPguId(currentCharge.PguId);
                         if (statement == null)
                             return 0;
 
@@ -986,7 +980,7 @@ namespace IS.DaldeNia.DAL.GISGMP
                         {
                             if (q.BillStatus == "1" || q.BillStatus == "4")
                             {
-                                if (q.SupplierBillID == charra.BillSupplierBillID && !checkEndStatusStatement)
+                                if (q.SupplierBillID == currentCharge.BillSupplierBillID && !checkEndStatusStatement)
                                 {
                                     var epgustatusdao = new EPGUStatementStatusTypeDAO(_uow);
                                     var status = epgustatusdao.GetById(88);
@@ -1025,7 +1019,7 @@ namespace IS.DaldeNia.DAL.GISGMP
                                                     if (new GISGMPChargeViewDAO(_uow).GetByPguId(statement.PguId)
                                                             .Count > 0)
                                                     {
-                                                        suiChange = charra.BillSupplierBillID;
+                                                        suiChange = currentCharge.BillSupplierBillID;
                                                     }
 
                                                     pguId = Convert.ToInt64(statement.PguId);
@@ -1058,19 +1052,19 @@ namespace IS.DaldeNia.DAL.GISGMP
                                                     throw new ApplicationException(resultText);
                                                 }
 
-                                                var insptr = new InspectorDAO(_uow);
-                                                var notif = new NotificationDAO(_uow);
-                                                foreach (Inspector noti in insptr.GetByInspectorateCode(statement.Inspectorate.Value))
+                                                var inspectorDAO = new InspectorDAO(_uow);
+                                                var notificationDAO = new NotificationDAO(_uow);
+                                                foreach (Inspector inspector in inspectorDAO.GetByInspectorateCode(statement.Inspectorate.Value))
                                                 {
-                                                    var noti1 = notif.Create();
-                                                    noti1.CreationDate = DateTime.Now;
-                                                    noti1.Inspector_Id = noti.Id;
-                                                    noti1.Inspectorate_Id = noti.Inspectorate_Id;
-                                                    noti1.IsRead = false;
-                                                    noti1.NotificationType_Id =
+                                                    var notification = notificationDAO.Create();
+                                                    notification.CreationDate = DateTime.Now;
+                                                    notification.Inspector_Id = inspector.Id;
+                                                    notification.Inspectorate_Id = inspector.Inspectorate_Id;
+                                                    notification.IsRead = false;
+                                                    notification.NotificationType_Id =
                                                         Platform.Core.Data.Consts.NotificationTypeConst.
                                                             NotificationInformation;
-                                                    noti1.Text = "Начисление с UIN " + suiChange +
+                                                    notification.Text = "Начисление с UIN " + suiChange +
                                                                  " по заявлению №" + statement.PguId +
                                                                  " было оплачено";
                                                 }
@@ -1119,12 +1113,12 @@ namespace IS.DaldeNia.DAL.GISGMP
                             Core.Data.Consts.GisGmpTypeQueryByChargeConst.Epgu);
                     }
 
-                    foreach (GISGMPCharge charra in gisgmpCharges)
+                    foreach (GISGMPCharge currentCharge in gisgmpCharges)
                     {
-                        if (charra.PguId == null)
+                        if (currentCharge.PguId == null)
                             return 0;
 
-                        var statement = new EPGUStatementViewDAO(_uow).GetByPguId(charra.PguId);
+                        var statement = new EPGUStatementViewDAO(_uow).GetByPguId(currentCharge.PguId);
                         if (statement == null)
                             return 0;
 
@@ -1138,7 +1132,7 @@ namespace IS.DaldeNia.DAL.GISGMP
                             // Here a quittance status of 5 also counts as paid, besides 1 and 4.
                             if (q.BillStatus == "1" || q.BillStatus == "4" || q.BillStatus == "5")
                             {
-                                if (q.SupplierBillID == charra.BillSupplierBillID && !checkEndStatusStatement)
+                                if (q.SupplierBillID == currentCharge.BillSupplierBillID && !checkEndStatusStatement)
                                 {
                                     var epgustatusdao = new EPGUStatementStatusTypeDAO(_uow);
                                     var status = epgustatusdao.GetById(88);
@@ -1177,7 +1171,7 @@ namespace IS.DaldeNia.DAL.GISGMP
                                                     if (new GISGMPChargeViewDAO(_uow).GetByPguId(statement.PguId)
                                                             .Count > 0)
                                                     {
-                                                        suiChange = charra.BillSupplierBillID;
+                                                        suiChange = currentCharge.BillSupplierBillID;
                                                     }
 
                                                     // This variant sends pguId as 0. The key is the
@@ -1206,19 +1200,19 @@ namespace IS.DaldeNia.DAL.GISGMP
                                                     throw new ApplicationException(resultText);
                                                 }
 
-                                                var insptr = new InspectorDAO(_uow);
-                                                var notif = new NotificationDAO(_uow);
-                                                foreach (Inspector noti in insptr.GetByInspectorateCode(statement.Inspectorate.Value))
+                                                var inspectorDAO = new InspectorDAO(_uow);
+                                                var notificationDAO = new NotificationDAO(_uow);
+                                                foreach (Inspector inspector in inspectorDAO.GetByInspectorateCode(statement.Inspectorate.Value))
                                                 {
-                                                    var noti1 = notif.Create();
-                                                    noti1.CreationDate = DateTime.Now;
-                                                    noti1.Inspector_Id = noti.Id;
-                                                    noti1.Inspectorate_Id = noti.Inspectorate_Id;
-                                                    noti1.IsRead = false;
-                                                    noti1.NotificationType_Id =
+                                                    var notification = notificationDAO.Create();
+                                                    notification.CreationDate = DateTime.Now;
+                                                    notification.Inspector_Id = inspector.Id;
+                                                    notification.Inspectorate_Id = inspector.Inspectorate_Id;
+                                                    notification.IsRead = false;
+                                                    notification.NotificationType_Id =
                                                         Platform.Core.Data.Consts.NotificationTypeConst.
                                                             NotificationInformation;
-                                                    noti1.Text = "Начисление с UIN " + suiChange +
+                                                    notification.Text = "Начисление с UIN " + suiChange +
                                                                  " по заявлению №" + statement.PguId +
                                                                  " было оплачено";
                                                 }
@@ -1267,12 +1261,12 @@ namespace IS.DaldeNia.DAL.GISGMP
                             Core.Data.Consts.GisGmpTypeQueryByChargeConst.Epgu);
                     }
 
-                    foreach (GISGMPCharge charra in gisgmpCharges)
+                    foreach (GISGMPCharge currentCharge in gisgmpCharges)
                     {
-                        if (charra.PguId == null)
+                        if (currentCharge.PguId == null)
                             return 0;
 
-                        var statement = new EPGUStatementViewDAO(_uow).GetByPguId(charra.PguId);
+                        var statement = new EPGUStatementViewDAO(_uow).GetByPguId(currentCharge.PguId);
                         if (statement == null)
                             return 0;
 
@@ -1285,7 +1279,7 @@ namespace IS.DaldeNia.DAL.GISGMP
                         {
                             if (q.BillStatus == "1" || q.BillStatus == "4")
                             {
-                                if (q.SupplierBillID == charra.BillSupplierBillID && !checkEndStatusStatement)
+                                if (q.SupplierBillID == currentCharge.BillSupplierBillID && !checkEndStatusStatement)
                                 {
                                     var epgustatusdao = new EPGUStatementStatusTypeDAO(_uow);
                                     var status = epgustatusdao.GetById(88);
@@ -1328,7 +1322,7 @@ namespace IS.DaldeNia.DAL.GISGMP
                                                         if (new GISGMPChargeViewDAO(_uow).GetByPguId(statement.PguId)
                                                                 .Count > 0)
                                                         {
-                                                            suiChange = charra.BillSupplierBillID;
+                                                            suiChange = currentCharge.BillSupplierBillID;
                                                         }
 
                                                         pguId = Convert.ToInt64(statement.PguId);
@@ -1354,19 +1348,19 @@ namespace IS.DaldeNia.DAL.GISGMP
                                                         throw new ApplicationException(resultText);
                                                     }
 
-                                                    var insptr = new InspectorDAO(_uow);
-                                                    var notif = new NotificationDAO(_uow);
-                                                    foreach (Inspector noti in insptr.GetByInspectorateCode(statement.Inspectorate.Value))
+                                                    var inspectorDAO = new InspectorDAO(_uow);
+                                                    var notificationDAO = new NotificationDAO(_uow);
+                                                    foreach (Inspector inspector in inspectorDAO.GetByInspectorateCode(statement.Inspectorate.Value))
                                                     {
-                                                        var noti1 = notif.Create();
-                                                        noti1.CreationDate = DateTime.Now;
-                                                        noti1.Inspector_Id = noti.Id;
-                                                        noti1.Inspectorate_Id = noti.Inspectorate_Id;
-                                                        noti1.IsRead = false;
-                                                        noti1.NotificationType_Id =
+                                                        var notification = notificationDAO.Create();
+                                                        notification.CreationDate = DateTime.Now;
+                                                        notification.Inspector_Id = inspector.Id;
+                                                        notification.Inspectorate_Id = inspector.Inspectorate_Id;
+                                                        notification.IsRead = false;
+                                                        notification.NotificationType_Id =
                                                             Platform.Core.Data.Consts.NotificationTypeConst.
                                                                 NotificationInformation;
-                                                        noti1.Text = "Начисление с UIN " + suiChange +
+                                                        notification.Text = "Начисление с UIN " + suiChange +
                                                                      " по заявлению №" + statement.PguId +
                                                                      " было оплачено";
                                                     }
@@ -1437,12 +1431,12 @@ namespace IS.DaldeNia.DAL.GISGMP
                             Core.Data.Consts.GisGmpTypeQueryByChargeConst.Epgu);
                     }
 
-                    foreach (GISGMPCharge charra in gisgmpCharges)
+                    foreach (GISGMPCharge currentCharge in gisgmpCharges)
                     {
-                        if (charra.PguId == null)
+                        if (currentCharge.PguId == null)
                             return 0;
 
-                        var statement = new EPGUStatementViewDAO(_uow).GetByPguId(charra.PguId);
+                        var statement = new EPGUStatementViewDAO(_uow).GetByPguId(currentCharge.PguId);
                         if (statement == null)
                             return 0;
 
@@ -1455,7 +1449,7 @@ namespace IS.DaldeNia.DAL.GISGMP
                         {
                             if (q.BillStatus == "1" || q.BillStatus == "4" || q.BillStatus == "5")
                             {
-                                if (q.SupplierBillID == charra.BillSupplierBillID && !checkEndStatusStatement)
+                                if (q.SupplierBillID == currentCharge.BillSupplierBillID && !checkEndStatusStatement)
                                 {
                                     var epgustatusdao = new EPGUStatementStatusTypeDAO(_uow);
                                     var status = epgustatusdao.GetById(88);
@@ -1488,22 +1482,22 @@ namespace IS.DaldeNia.DAL.GISGMP
                                                 Current.Inspector != null ? Current.Inspector.FullName : "", "Оплачено",
                                                 DateTime.Now, 7, Current.InspectorateCode);
 
-                                            var insptr = new InspectorDAO(_uow);
-                                            var notif = new NotificationDAO(_uow);
-                                            foreach (Inspector noti in insptr.GetByInspectorateCode(statement.Inspectorate.Value))
+                                            var inspectorDAO = new InspectorDAO(_uow);
+                                            var notificationDAO = new NotificationDAO(_uow);
+                                            foreach (Inspector inspector in inspectorDAO.GetByInspectorateCode(statement.Inspectorate.Value))
                                             {
-                                                var noti1 = notif.Create();
-                                                noti1.CreationDate = DateTime.Now;
-                                                noti1.Inspector_Id = noti.Id;
-                                                noti1.Inspectorate_Id = noti.Inspectorate_Id;
-                                                noti1.IsRead = false;
-                                                noti1.NotificationType_Id =
+                                                var notification = notificationDAO.Create();
+                                                notification.CreationDate = DateTime.Now;
+                                                notification.Inspector_Id = inspector.Id;
+                                                notification.Inspectorate_Id = inspector.Inspectorate_Id;
+                                                notification.IsRead = false;
+                                                notification.NotificationType_Id =
                                                     Platform.Core.Data.Consts.NotificationTypeConst.
                                                         NotificationInformation;
                                                 // The UIN in the notice is read from the first
                                                 // charge of the statement. It needs at least one
                                                 // charge view for the PguId.
-                                                noti1.Text = "Начисление с UIN " +
+                                                notification.Text = "Начисление с UIN " +
                                                              new GISGMPChargeViewDAO(_uow).GetByPguId(statement.PguId).First().BillSupplierBillID +
                                                              " по заявлению №" + statement.PguId +
                                                              " было оплачено";
@@ -1577,19 +1571,19 @@ namespace IS.DaldeNia.DAL.GISGMP
                                     throw new ApplicationException(resultText);
                                 }
 
-                                var insptr = new InspectorDAO(_uow);
-                                var notif = new NotificationDAO(_uow);
-                                foreach (Inspector noti in insptr.GetByInspectorateCode(statement.Inspectorate.Value))
+                                var inspectorDAO = new InspectorDAO(_uow);
+                                var notificationDAO = new NotificationDAO(_uow);
+                                foreach (Inspector inspector in inspectorDAO.GetByInspectorateCode(statement.Inspectorate.Value))
                                 {
-                                    var noti1 = notif.Create();
-                                    noti1.CreationDate = DateTime.Now;
-                                    noti1.Inspector_Id = noti.Id;
-                                    noti1.Inspectorate_Id = noti.Inspectorate_Id;
-                                    noti1.IsRead = false;
-                                    noti1.NotificationType_Id =
+                                    var notification = notificationDAO.Create();
+                                    notification.CreationDate = DateTime.Now;
+                                    notification.Inspector_Id = inspector.Id;
+                                    notification.Inspectorate_Id = inspector.Inspectorate_Id;
+                                    notification.IsRead = false;
+                                    notification.NotificationType_Id =
                                         Platform.Core.Data.Consts.NotificationTypeConst.
                                             NotificationInformation;
-                                    noti1.Text = "Начисление с UIN " +
+                                    notification.Text = "Начисление с UIN " +
                                                  gisgmpCharge.BillSupplierBillID +
                                                  " по заявлению №" + statement.PguId + " было оплачено";
                                 }
@@ -1634,19 +1628,19 @@ namespace IS.DaldeNia.DAL.GISGMP
                         // external service is called.
                         if (statement.NotFromPortal == false)
                         {
-                            var insptr = new InspectorDAO(_uow);
-                            var notif = new NotificationDAO(_uow);
-                            foreach (Inspector noti in insptr.GetByInspectorateCode(statement.Inspectorate.Value))
+                            var inspectorDAO = new InspectorDAO(_uow);
+                            var notificationDAO = new NotificationDAO(_uow);
+                            foreach (Inspector inspector in inspectorDAO.GetByInspectorateCode(statement.Inspectorate.Value))
                             {
-                                var noti1 = notif.Create();
-                                noti1.CreationDate = DateTime.Now;
-                                noti1.Inspector_Id = noti.Id;
-                                noti1.Inspectorate_Id = noti.Inspectorate_Id;
-                                noti1.IsRead = false;
-                                noti1.NotificationType_Id =
+                                var notification = notificationDAO.Create();
+                                notification.CreationDate = DateTime.Now;
+                                notification.Inspector_Id = inspector.Id;
+                                notification.Inspectorate_Id = inspector.Inspectorate_Id;
+                                notification.IsRead = false;
+                                notification.NotificationType_Id =
                                     Platform.Core.Data.Consts.NotificationTypeConst.
                                         NotificationInformation;
-                                noti1.Text = "Начисление с UIN " +
+                                notification.Text = "Начисление с UIN " +
                                              gisgmpCharge.BillSupplierBillID +
                                              " по заявлению №" + statement.PguId + " было оплачено";
                             }
