@@ -274,7 +274,7 @@ namespace IS.DaldeNia.DAL.GISGMP
             {
                 var statementStatus = new EPGUStatementStatusDAO(uow).GetByPguId(statement.PguId);
                 //если статус ПГУ = 8 "Ожидание поступления платы за оказание услуги", статус повторно не отправляется
-                if (statementStatus?.StatusCode == 8)
+                if (statementStatus?.StatusCode == EPGUStatementStatusType.EPGUStatementStatusTypes.WaitForPaymentPGU)
                 {
                     return false;
                 }

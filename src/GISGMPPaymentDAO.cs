@@ -412,10 +412,10 @@ namespace IS.DaldeNia.DAL.GISGMP
                             var charge = new GISGMPChargeDAO(_uow).GetByUIN(createdPayment.PaymentTypeSupplierBillID);
                             if (charge != null)
                             {
-                                // Only a result of 21 from the period check adds the
+                                // Only a ProcessingCompleted result from the period check adds the
                                 // created-payment count. Other results still add the charge to the
                                 // list.
-                                if (CheckLoadPaymentByPeriod(charge, createdPayment, ref check) == 21)
+                                if (CheckLoadPaymentByPeriod(charge, createdPayment, ref check) == (int)CheckGisgmpPaymentResult.ProcessingCompleted)
                                     paymentsCreatedCount += check.CreatedPayment.GetValueOrDefault();
 
                                 сhargeList.Add(charge);
@@ -699,7 +699,7 @@ namespace IS.DaldeNia.DAL.GISGMP
                 if (gisgmpCharge != null && !string.IsNullOrEmpty(gisgmpCharge.PguId))
                 {
                     var roDao = new RegionOptionDAO(_uow);
-                    var ro = roDao.Get(201);
+                    var ro = roDao.Get(RegionOption.RegionOptions.InspectorForEditingStatementStatus);
                     var inspDao = new InspectorDAO(_uow);
                     if (ro.ValueData != "0")
                     {
@@ -786,11 +786,11 @@ namespace IS.DaldeNia.DAL.GISGMP
                         if (statement == null)
                             return 0;
 
-                        // When a statement has more than one charge, 6 is returned and no status
+                        // When a statement has more than one charge, TooManyGisgmpCharges is returned and no status
                         // is set.
                         if (new GISGMPChargeViewDAO(_uow).GetByPguId(statement.PguId).Count > 1)
                         {
-                            return 6;
+                            return (int)CheckGisgmpPaymentResult.TooManyGisgmpCharges;
                         }
 
                         foreach (GISGMPQuittance q in quittanceList)
@@ -830,7 +830,7 @@ namespace IS.DaldeNia.DAL.GISGMP
                                                 // option 76. "LOCALSTATUS" means the status is kept
                                                 // only locally, with no service call and no
                                                 // notifications.
-                                                string addressRegOption = (new RegionOptionDAO(_uow)).Get(76).ValueData;
+                                                string addressRegOption = new RegionOptionDAO(_uow).Get(RegionOption.RegionOptions.UrlZIPIDGISGMP).ValueData;
                                                 if (addressRegOption != "LOCALSTATUS")
                                                 {
                                                     if (String.IsNullOrWhiteSpace(addressRegOption))
@@ -930,8 +930,8 @@ namespace IS.DaldeNia.DAL.GISGMP
                         }
                     }
 
-                    // 21 is the result that LoadGISGMPPayment treats as processed.
-                    return 21;
+                    // ProcessingCompleted is the result that LoadGISGMPPayment treats as processed.
+                    return (int)CheckGisgmpPaymentResult.ProcessingCompleted;
                 }
             }
 
@@ -973,7 +973,7 @@ namespace IS.DaldeNia.DAL.GISGMP
 
                         if (new GISGMPChargeViewDAO(_uow).GetByPguId(statement.PguId).Count > 1)
                         {
-                            return 6;
+                            return (int)CheckGisgmpPaymentResult.TooManyGisgmpCharges;
                         }
 
                         foreach (GISGMPQuittance q in quittanceList)
@@ -1001,7 +1001,7 @@ namespace IS.DaldeNia.DAL.GISGMP
                                         string suiChargePguId = "";
                                         if (statement.NotFromPortal == false)
                                         {
-                                            string addressRegOption = (new RegionOptionDAO(_uow)).Get(76).ValueData;
+                                            string addressRegOption = new RegionOptionDAO(_uow).Get(RegionOption.RegionOptions.UrlZIPIDGISGMP).ValueData;
                                             if (addressRegOption != "LOCALSTATUS")
                                             {
                                                 if (String.IsNullOrWhiteSpace(addressRegOption))
@@ -1082,7 +1082,7 @@ namespace IS.DaldeNia.DAL.GISGMP
                         }
                     }
 
-                    return 21;
+                    return (int)CheckGisgmpPaymentResult.ProcessingCompleted;
                 }
             }
 
@@ -1124,7 +1124,7 @@ namespace IS.DaldeNia.DAL.GISGMP
 
                         if (new GISGMPChargeViewDAO(_uow).GetByPguId(statement.PguId).Count > 1)
                         {
-                            return 6;
+                            return (int)CheckGisgmpPaymentResult.TooManyGisgmpCharges;
                         }
 
                         foreach (GISGMPQuittance q in quittanceList)
@@ -1153,7 +1153,7 @@ namespace IS.DaldeNia.DAL.GISGMP
                                         string suiChargePguId = "";
                                         if (statement.NotFromPortal == false)
                                         {
-                                            string addressRegOption = (new RegionOptionDAO(_uow)).Get(76).ValueData;
+                                            string addressRegOption = new RegionOptionDAO(_uow).Get(RegionOption.RegionOptions.UrlZIPIDGISGMP).ValueData;
                                             if (addressRegOption != "LOCALSTATUS")
                                             {
                                                 if (String.IsNullOrWhiteSpace(addressRegOption))
@@ -1230,7 +1230,7 @@ namespace IS.DaldeNia.DAL.GISGMP
                         }
                     }
 
-                    return 21;
+                    return (int)CheckGisgmpPaymentResult.ProcessingCompleted;
                 }
             }
 
@@ -1272,7 +1272,7 @@ namespace IS.DaldeNia.DAL.GISGMP
 
                         if (new GISGMPChargeViewDAO(_uow).GetByPguId(statement.PguId).Count > 1)
                         {
-                            return 6;
+                            return (int)CheckGisgmpPaymentResult.TooManyGisgmpCharges;
                         }
 
                         foreach (GISGMPQuittance q in quittanceList)
@@ -1304,7 +1304,7 @@ namespace IS.DaldeNia.DAL.GISGMP
                                             string suiChargePguId = "";
                                             if (statement.NotFromPortal == false)
                                             {
-                                                string addressRegOption = (new RegionOptionDAO(_uow)).Get(76).ValueData;
+                                                string addressRegOption = new RegionOptionDAO(_uow).Get(RegionOption.RegionOptions.UrlZIPIDGISGMP).ValueData;
                                                 if (addressRegOption != "LOCALSTATUS")
                                                 {
                                                     if (String.IsNullOrWhiteSpace(addressRegOption))
@@ -1379,7 +1379,7 @@ namespace IS.DaldeNia.DAL.GISGMP
                         }
                     }
 
-                    return 21;
+                    return (int)CheckGisgmpPaymentResult.ProcessingCompleted;
                 }
             }
 
@@ -1442,7 +1442,7 @@ namespace IS.DaldeNia.DAL.GISGMP
 
                         if (new GISGMPChargeViewDAO(_uow).GetByPguId(statement.PguId).Count > 1)
                         {
-                            return 6;
+                            return (int)CheckGisgmpPaymentResult.TooManyGisgmpCharges;
                         }
 
                         foreach (GISGMPQuittance q in quittanceList)
@@ -1515,7 +1515,7 @@ namespace IS.DaldeNia.DAL.GISGMP
                         }
                     }
 
-                    return 21;
+                    return (int)CheckGisgmpPaymentResult.ProcessingCompleted;
                 }
             }
 
@@ -1548,7 +1548,7 @@ namespace IS.DaldeNia.DAL.GISGMP
                         string requestId = statement.RequestId;
                         if (statement.NotFromPortal == false)
                         {
-                            string addressRegOption = (new RegionOptionDAO(_uow)).Get(76).ValueData;
+                            string addressRegOption = new RegionOptionDAO(_uow).Get(RegionOption.RegionOptions.UrlZIPIDGISGMP).ValueData;
                             if (addressRegOption != "LOCALSTATUS")
                             {
                                 if (String.IsNullOrWhiteSpace(addressRegOption))
@@ -1598,7 +1598,7 @@ namespace IS.DaldeNia.DAL.GISGMP
                     _uow.SaveChanges();
                 }
 
-                return 21;
+                return (int)CheckGisgmpPaymentResult.ProcessingCompleted;
             }
 
             if (Current.RegionCode == 29 && gisgmpCharge != null)
@@ -1654,7 +1654,7 @@ namespace IS.DaldeNia.DAL.GISGMP
                     _uow.SaveChanges();
                 }
 
-                return 21;
+                return (int)CheckGisgmpPaymentResult.ProcessingCompleted;
             }
 
             // Any other region does nothing and returns 0.
