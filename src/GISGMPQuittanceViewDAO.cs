@@ -49,9 +49,9 @@ namespace IS.DaldeNia.DAL.GISGMP
                 result.AddRange(_unitOfWork.ExecuteQuery<GISGMPQuittanceView>(@"SELECT * FROM vwGISGMPQuitance WHERE PersonNumber = {0}", personNumber));
             }
 
-            var str = String.Join(", ", payersIdentifiers.Select((x, i) => "{" + i + "}"));
+            var placeholders = String.Join(", ", payersIdentifiers.Select((x, i) => "{" + i + "}"));
 
-            foreach (var q in _unitOfWork.ExecuteQuery<GISGMPQuittanceView>(@"SELECT * FROM vwGISGMPQuitance WHERE PayerIdentifier IN (" + str + ")", payersIdentifiers.ToArray()).ToList())
+            foreach (var q in _unitOfWork.ExecuteQuery<GISGMPQuittanceView>(@"SELECT * FROM vwGISGMPQuitance WHERE PayerIdentifier IN (" + placeholders + ")", payersIdentifiers.ToArray()).ToList())
             {
                 if (result.FirstOrDefault(x => x.Id == q.Id) == null)
                 {

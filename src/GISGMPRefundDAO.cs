@@ -63,10 +63,10 @@ namespace IS.DaldeNia.DAL.GISGMP
         /// <summary>
         /// Метод проверки изменения полей
         /// </summary>
-        public bool CheckChange(GISGMPRefund gisgmpCharge)
+        public bool CheckChange(GISGMPRefund gisgmpRefund)
         {
-            var gsgCh = new GISGMPSentRefundDAO(_unitOfWork).GetLastSuccessfulSentByUIV(gisgmpCharge.RefundId);
-            return (gsgCh != null && GISGMPSentHelper.GISGMPObjectEqual(gisgmpCharge, gsgCh, true).Count > 0);
+            var lastSuccessfulSentRefund = new GISGMPSentRefundDAO(_unitOfWork).GetLastSuccessfulSentByUIV(gisgmpRefund.RefundId);
+            return (lastSuccessfulSentRefund != null && GISGMPSentHelper.GISGMPObjectEqual(gisgmpRefund, lastSuccessfulSentRefund, true).Count > 0);
         }
     }
 }

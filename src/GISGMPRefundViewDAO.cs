@@ -49,8 +49,8 @@ namespace IS.DaldeNia.DAL.GISGMP
 
         public override void Delete(long id)
         {
-            var GisGmpRefundDAO = new GISGMPRefundDAO(_unitOfWork);
-            var gisgmpRefund = GisGmpRefundDAO.GetById(id);
+            var gisgmpRefundDAO = new GISGMPRefundDAO(_unitOfWork);
+            var gisgmpRefund = gisgmpRefundDAO.GetById(id);
 
             if (gisgmpRefund.PackageId != null)
             {
@@ -59,7 +59,7 @@ namespace IS.DaldeNia.DAL.GISGMP
 
             if (gisgmpRefund.ChangeStatus == "1" && gisgmpRefund.IsSended == false)
             {
-                GisGmpRefundDAO.Delete(id);
+                gisgmpRefundDAO.Delete(id);
             }
             else
             {
